@@ -16,9 +16,12 @@ namespace DotNet.Utilities
             Converters = { new LenientStringConverter() }
         };
 
+        /// <summary>
+        /// 空文本（如不存在的键）给出 default(T)
+        /// </summary>
         public static T FastFromJson<T>(string json)
         {
-            return JsonSerializer.Deserialize<T>(json, Options);
+            return string.IsNullOrEmpty(json) ? default(T) : JsonSerializer.Deserialize<T>(json, Options);
         }
 
         public static string FastToJson(object value)

@@ -1343,7 +1343,7 @@ namespace DotNet.Utilities.CommonRedis
         /// <returns></returns>
         public override List<T> GetValues<T>(List<string> keys)
         {
-            return new List<T>(_Database.StringGet(keys.ConvertAll<RedisKey>(p => p).ToArray()).ConvertAllX(p => JsonUtilities.FromJson<T>(p)));
+            return new List<T>(_Database.StringGet(keys.ConvertAll<RedisKey>(p => p).ToArray()).ConvertAllX(p => JsonUtilities.FastFromJson<T>(p)));
         }
         /// <summary>
         /// 返回给定的多个key及其对应的value。
@@ -1390,7 +1390,7 @@ namespace DotNet.Utilities.CommonRedis
                 {
                     var item = list[i];
                     if (item.HasValue)
-                        val = JsonUtilities.FromJson<T>(list[i].ToString());
+                        val = JsonUtilities.FastFromJson<T>(list[i].ToString());
                 }
                 retVal.Add(key, val);
             }
@@ -1472,6 +1472,90 @@ namespace DotNet.Utilities.CommonRedis
         public override long IncrementValueInHash(string hashId, string key, int incrementBy)
         {
             return _Database.HashIncrement(hashId, key, incrementBy);
+        }
+        /// <summary>
+        /// 执行lua脚本，返回整数结果；args 依次为脚本中的 ARGV。
+        /// </summary>
+        public override long ExecLuaAsInt(string luaBody, params string[] args)
+        {
+            return (long)_Database.ScriptEvaluate(luaBody, null, args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 执行lua脚本，返回整数结果；keys 为脚本中的 KEYS，args 为 ARGV。
+        /// </summary>
+        public override long ExecLuaAsInt(string luaBody, string[] keys, string[] args)
+        {
+            return (long)_Database.ScriptEvaluate(luaBody, keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 执行lua脚本，返回字符串列表。
+        /// </summary>
+        public override List<string> ExecLuaAsList(string luaBody, params string[] args)
+        {
+            return new List<string>((string[])_Database.ScriptEvaluate(luaBody, null, args.ConvertAllX<string, RedisValue>(p => p).ToArray()));
+        }
+        /// <summary>
+        /// 执行lua脚本，返回字符串列表。
+        /// </summary>
+        public override List<string> ExecLuaAsList(string luaBody, string[] keys, string[] args)
+        {
+            return new List<string>((string[])_Database.ScriptEvaluate(luaBody, keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray()));
+        }
+        /// <summary>
+        /// 执行lua脚本，返回字符串。
+        /// </summary>
+        public override string ExecLuaAsString(string luaBody, params string[] args)
+        {
+            return (string)_Database.ScriptEvaluate(luaBody, null, args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 执行lua脚本，返回字符串。
+        /// </summary>
+        public override string ExecLuaAsString(string luaBody, string[] keys, string[] args)
+        {
+            return (string)_Database.ScriptEvaluate(luaBody, keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回整数结果。
+        /// </summary>
+        public override long ExecLuaShaAsInt(string sha1, params string[] args)
+        {
+            return (long)_Database.ScriptEvaluate(Convert.FromHexString(sha1), null, args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回整数结果。
+        /// </summary>
+        public override long ExecLuaShaAsInt(string sha1, string[] keys, string[] args)
+        {
+            return (long)_Database.ScriptEvaluate(Convert.FromHexString(sha1), keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回字符串列表。
+        /// </summary>
+        public override List<string> ExecLuaShaAsList(string sha1, params string[] args)
+        {
+            return new List<string>((string[])_Database.ScriptEvaluate(Convert.FromHexString(sha1), null, args.ConvertAllX<string, RedisValue>(p => p).ToArray()));
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回字符串列表。
+        /// </summary>
+        public override List<string> ExecLuaShaAsList(string sha1, string[] keys, string[] args)
+        {
+            return new List<string>((string[])_Database.ScriptEvaluate(Convert.FromHexString(sha1), keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray()));
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回字符串。
+        /// </summary>
+        public override string ExecLuaShaAsString(string sha1, params string[] args)
+        {
+            return (string)_Database.ScriptEvaluate(Convert.FromHexString(sha1), null, args.ConvertAllX<string, RedisValue>(p => p).ToArray());
+        }
+        /// <summary>
+        /// 按sha1执行服务器上已有的lua脚本，返回字符串。
+        /// </summary>
+        public override string ExecLuaShaAsString(string sha1, string[] keys, string[] args)
+        {
+            return (string)_Database.ScriptEvaluate(Convert.FromHexString(sha1), keys.ConvertAllX<string, RedisKey>(p => p).ToArray(), args.ConvertAllX<string, RedisValue>(p => p).ToArray());
         }
         /// <summary>
         /// 此方法不支持
