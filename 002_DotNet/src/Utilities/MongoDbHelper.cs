@@ -270,7 +270,7 @@ namespace DotNet.Utilities
                         MongoDbHelper dbHelper = splitDbs[spliteInfo];
 
                         WriteModel<T>[] modelArray = splitBulks[spliteInfo].ToArray();
-                        BulkWriteResult bwr = dbHelper.BulkWrite<T>(tableName, modelArray);
+                        BulkWriteResult bwr = dbHelper.BulkWrite<T>(spliteInfo.Split('|')[1], modelArray);
                         results[i] = bwr;
                     });
 
@@ -422,7 +422,7 @@ namespace DotNet.Utilities
                     T[] entities = splitBulks[spliteInfo].ToArray();
 
                     BulkWriteResult subBwr = dbHelper.Delete(
-                        tableName, new List<T>(entities));
+                        spliteInfo.Split('|')[1], new List<T>(entities));
 
                     results[i] = subBwr;
                 });
@@ -1001,9 +1001,8 @@ namespace DotNet.Utilities
                     // on FilterDefinition are not used.
                     if ((object)filter == null)
                     {
-                        // The cast to Expression picks the expression overload. A null predicate
-                        // there reads the whole collection, subject to skip and limit.
-                        lstAllEntities = _IDatabase.GetCollection<T>(tableName).Find((Expression<Func<T, bool>>)null)
+                        // The empty filter reads the whole collection, subject to skip and limit.
+                        lstAllEntities = _IDatabase.GetCollection<T>(tableName).Find(Builders<T>.Filter.Empty)
                             .Skip(pageIndex * pageSize).Limit(pageSize).ToListAsync().Result;
                     }
                     else
@@ -1117,7 +1116,7 @@ namespace DotNet.Utilities
                 {
                     if (func == null)
                     {
-                        lstAllEntities = _IDatabase.GetCollection<T>(tableName).Find((Expression<Func<T, bool>>)null)
+                        lstAllEntities = _IDatabase.GetCollection<T>(tableName).Find(Builders<T>.Filter.Empty)
                             .Skip(pageIndex * pageSize).Limit(pageSize).ToListAsync().Result;
                     }
                     else
