@@ -108,9 +108,9 @@ namespace ServiceStack.Redis.Generic
         {
             this.client = client;
             SequenceKey = "seq:" + typeof(T).Name;
-            Lists = new RedisCollections<IRedisList<T>>(key => new RedisList(this, key));
+            Lists = new RedisCollections<IRedisList<T>>(key => new RedisList(this, key, false));
             Sets = new RedisCollections<IRedisSet<T>>(key => new RedisSet<T>(client, key));
-            SortedSets = new RedisCollections<IRedisSortedSet<T>>(key => new RedisSortedSet(this, key));
+            SortedSets = new RedisCollections<IRedisSortedSet<T>>(key => new RedisList(this, key, true));
         }
 
         private IDatabase Database
@@ -196,34 +196,34 @@ namespace ServiceStack.Redis.Generic
         {
         }
 
-        private class RedisList : IRedisList<T>
+        /// <summary>
+        /// A list, or a sorted set whose items all have score 0.
+        /// </summary>
+        private class RedisList : IRedisList<T>, IRedisSortedSet<T>
         {
             private readonly RedisTypedClient<T> owner;
             private readonly string key;
+            private readonly bool sorted;
 
-            public RedisList(RedisTypedClient<T> owner, string key)
+            public RedisList(RedisTypedClient<T> owner, string key, bool sorted)
             {
                 this.owner = owner;
                 this.key = key;
+                this.sorted = sorted;
             }
 
-            public void Add(T item) { owner.Database.ListRightPush(key, Serialize(item)); }
-            public List<T> GetAll() { return owner.Database.ListRange(key).Select(Deserialize).ToList(); }
-        }
-
-        private class RedisSortedSet : IRedisSortedSet<T>
-        {
-            private readonly RedisTypedClient<T> owner;
-            private readonly string key;
-
-            public RedisSortedSet(RedisTypedClient<T> owner, string key)
+            public void Add(T item)
             {
-                this.owner = owner;
-                this.key = key;
+                if (sorted)
+                    owner.Database.SortedSetAdd(key, Serialize(item), 0);
+                else
+                    owner.Database.ListRightPush(key, Serialize(item));
             }
 
-            public void Add(T item) { owner.Database.SortedSetAdd(key, Serialize(item), 0); }
-            public List<T> GetAll() { return owner.Database.SortedSetRangeByRank(key).Select(Deserialize).ToList(); }
+            public List<T> GetAll()
+            {
+                return (sorted ? owner.Database.SortedSetRangeByRank(key) : owner.Database.ListRange(key)).Select(Deserialize).ToList();
+            }
         }
     }
 

@@ -83,7 +83,7 @@ namespace DotNet.Tests
         {
             Assert.Equal("晴", BaiduWeatherUtilities.GetWeatherByIP("192.0.2.10").results[0].weather_data[0].weather);
             Assert.Equal("深圳市", BaiduWeatherUtilities.GetWeatherByIP("203.0.113.5").results[0].currentCity);
-            Assert.Null(BaiduWeatherUtilities.GetWeatherByIP("10.1.1.1"));
+            Assert.Null(BaiduWeatherUtilities.GetWeatherByIP("233.252.0.1"));
             Assert.Equal("多云", BaiduWeatherUtilities.GetWeatherByCityOrDistrict("上海市").results.Single().weather_data[0].weather);
             Assert.Equal("北京市", BaiduWeatherUtilities.GetWeatherByCityOrDistrict("116.3964340000,39.9091340000").results[0].currentCity);
             Assert.Equal(-3, BaiduWeatherUtilities.GetWeatherByCityOrDistrict("不存在").error);

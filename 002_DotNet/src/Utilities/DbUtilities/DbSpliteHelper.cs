@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using MongoDB.Driver;
@@ -17,6 +17,11 @@ namespace DotNet.Utilities.DbUtilities
         }
 
         /// <summary>
+        /// 已读取的布局文件，按路径
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, SpliteLayout> Layouts = new ConcurrentDictionary<string, SpliteLayout>();
+
+        /// <summary>
         /// 逻辑库的布局；没有布局的库不分库，返回 null
         /// </summary>
         internal static DbSpliteInfo GetLayout(string dbName)
@@ -24,7 +29,7 @@ namespace DotNet.Utilities.DbUtilities
             string file = ConfigurationHelper.AppSettings("MongoSpliteConfig");
             if (string.IsNullOrEmpty(file))
                 file = Path.Combine(AppContext.BaseDirectory, "MongoSplite.json");
-            SpliteLayout layout = JsonUtilities.FastFromJson<SpliteLayout>(File.ReadAllText(file));
+            SpliteLayout layout = Layouts.GetOrAdd(file, p => JsonUtilities.FastFromJson<SpliteLayout>(File.ReadAllText(p)));
             return layout.Databases?.FirstOrDefault(p => p.DbName == dbName);
         }
 

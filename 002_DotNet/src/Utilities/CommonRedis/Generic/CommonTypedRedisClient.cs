@@ -9,16 +9,8 @@ namespace DotNet.Utilities.CommonRedis.Generic
     /// </summary>
     public abstract class CommonTypedRedisClient<T> : ICommonTypedRedisClient<T>
     {
-        private readonly RedisClientDriverType _ClientType;
-
         protected CommonTypedRedisClient(CommonRedisClient clientInstance, RedisClientDriverType clientType)
         {
-            this._ClientType = clientType;
-        }
-
-        public RedisClientDriverType ClientType
-        {
-            get { return this._ClientType; }
         }
 
         public abstract T this[string key] { get; set; }
