@@ -86,16 +86,16 @@ namespace BaiduStub
                     ["result"] = new JsonObject
                     {
                         ["location"] = new JsonObject { ["lng"] = latLng[1], ["lat"] = latLng[0] },
-                        ["formattedAddress"] = (string)place["province"] + (string)place["city"] + (string)place["district"] + (string)place["street"] + (string)place["streetNumber"],
+                        ["formatted_address"] = (string)place["province"] + (string)place["city"] + (string)place["district"] + (string)place["street"] + (string)place["streetNumber"],
                         ["business"] = (string)place["business"],
                         ["addressComponent"] = new JsonObject
                         {
-                            ["country"] = "中国", ["countryCode"] = 0, ["province"] = (string)place["province"], ["city"] = (string)place["city"],
-                            ["district"] = (string)place["district"], ["street"] = (string)place["street"], ["streetNumber"] = (string)place["streetNumber"],
+                            ["country"] = "中国", ["country_code"] = 0, ["province"] = (string)place["province"], ["city"] = (string)place["city"],
+                            ["district"] = (string)place["district"], ["street"] = (string)place["street"], ["street_number"] = (string)place["streetNumber"],
                             ["direction"] = "", ["distance"] = ""
                         },
                         ["poiRegions"] = new JsonArray(),
-                        ["sematicDescription"] = (string)place["address"],
+                        ["sematic_description"] = (string)place["address"],
                         ["cityCode"] = (int)place["cityCode"]
                     }
                 });

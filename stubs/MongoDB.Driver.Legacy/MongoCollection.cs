@@ -15,8 +15,7 @@ namespace MongoDB.Driver
     public enum UpdateFlags
     {
         None = 0,
-        Upsert = 1,
-        Multi = 2
+        Upsert = 1
     }
 
     [Flags]
@@ -62,7 +61,7 @@ namespace MongoDB.Driver
         }
 
         /// <summary>
-        /// An update with operators changes the first match (all with Multi); one without replaces
+        /// An update with operators changes the first match; one without replaces
         /// the first match. Upsert inserts when nothing matches.
         /// </summary>
         public WriteConcernResult Update(IMongoQuery query, IMongoUpdate update, MongoUpdateOptions options)
@@ -76,9 +75,7 @@ namespace MongoDB.Driver
             if (updateDocument.ElementCount > 0 && updateDocument.GetElement(0).Name.StartsWith("$"))
             {
                 var updateOptions = new UpdateOptions { IsUpsert = upsert };
-                var result = (options.Flags & UpdateFlags.Multi) != 0
-                    ? collection.UpdateMany(filter, updateDocument, updateOptions)
-                    : collection.UpdateOne(filter, updateDocument, updateOptions);
+                var result = collection.UpdateOne(filter, updateDocument, updateOptions);
                 matched = result.MatchedCount;
                 upserted = result.UpsertedId;
             }

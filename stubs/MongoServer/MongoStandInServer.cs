@@ -274,12 +274,6 @@ namespace MongoServer
                         { "localTime", DateTime.UtcNow }, { "connectionId", connection },
                         { "minWireVersion", 0 }, { "maxWireVersion", 17 }, { "readOnly", false }, { "ok", 1 }
                     };
-                case "buildinfo":
-                    return new BsonDocument { { "version", "6.0.0" }, { "versionArray", new BsonArray { 6, 0, 0, 0 } }, { "ok", 1 } };
-                case "ping":
-                case "endsessions":
-                case "killcursors":
-                    return new BsonDocument("ok", 1);
                 case "insert":
                     return Insert(db, command);
                 case "update":
@@ -341,13 +335,11 @@ namespace MongoServer
             {
                 BsonDocument filter = update["q"].AsBsonDocument;
                 BsonDocument change = update["u"].AsBsonDocument;
-                var matches = collection.Documents.Where(d => Matches(d, filter)).ToList();
-                if (!update.GetValue("multi", false).ToBoolean())
-                    matches = matches.Take(1).ToList();
+                var matches = collection.Documents.Where(d => Matches(d, filter)).Take(1).ToList();
                 foreach (var document in matches)
                 {
                     string before = document.ToJson();
-                    ApplyUpdate(document, change, false);
+                    ApplyUpdate(document, change);
                     if (document.ToJson() != before)
                         modified++;
                 }
@@ -356,7 +348,7 @@ namespace MongoServer
                 {
                     var document = new BsonDocument();
                     CopyEqualities(filter, document);
-                    ApplyUpdate(document, change, true);
+                    ApplyUpdate(document, change);
                     if (!document.Contains("_id"))
                         document.InsertAt(0, new BsonElement("_id", ObjectId.GenerateNewId()));
                     collection.Documents.Add(document);
@@ -603,26 +595,9 @@ namespace MongoServer
         {
             if (projection == null || projection.ElementCount == 0)
                 return document;
-            bool inclusion = projection.Any(e => e.Name != "_id" && e.Value.ToBoolean());
-            BsonDocument result;
-            if (inclusion)
-            {
-                result = new BsonDocument();
-                if (projection.GetValue("_id", true).ToBoolean() && document.Contains("_id"))
-                    result["_id"] = document["_id"];
-                foreach (var element in projection.Where(e => e.Name != "_id" && e.Value.ToBoolean()))
-                {
-                    BsonValue value = GetPath(document, element.Name);
-                    if (value != null)
-                        SetPath(result, element.Name, value);
-                }
-            }
-            else
-            {
-                result = document.DeepClone().AsBsonDocument;
-                foreach (var element in projection)
-                    result.Remove(element.Name);
-            }
+            var result = document.DeepClone().AsBsonDocument;
+            foreach (var element in projection)
+                result.Remove(element.Name);
             return result;
         }
 
@@ -640,7 +615,7 @@ namespace MongoServer
             }
         }
 
-        private static void ApplyUpdate(BsonDocument document, BsonDocument update, bool inserting)
+        private static void ApplyUpdate(BsonDocument document, BsonDocument update)
         {
             if (update.ElementCount == 0 || !update.GetElement(0).Name.StartsWith("$"))
             {
@@ -660,26 +635,6 @@ namespace MongoServer
                     {
                         case "$set":
                             SetPath(document, field.Name, field.Value);
-                            break;
-                        case "$setOnInsert":
-                            if (inserting) SetPath(document, field.Name, field.Value);
-                            break;
-                        case "$unset":
-                            document.Remove(field.Name);
-                            break;
-                        case "$inc":
-                            BsonValue current = GetPath(document, field.Name);
-                            BsonValue sum = current == null ? field.Value
-                                : current.IsInt32 && field.Value.IsInt32 ? (BsonValue)(current.AsInt32 + field.Value.AsInt32)
-                                : current.IsDouble || field.Value.IsDouble ? (BsonValue)(current.ToDouble() + field.Value.ToDouble())
-                                : current.ToInt64() + field.Value.ToInt64();
-                            SetPath(document, field.Name, sum);
-                            break;
-                        case "$push":
-                            BsonValue list = GetPath(document, field.Name);
-                            if (list == null)
-                                SetPath(document, field.Name, list = new BsonArray());
-                            list.AsBsonArray.Add(field.Value);
                             break;
                         default:
                             throw new NotSupportedException("unknown update operator: " + op.Name);

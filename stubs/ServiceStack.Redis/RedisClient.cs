@@ -3,7 +3,6 @@
 // ServiceStack.Text JSON.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -123,15 +122,16 @@ namespace ServiceStack.Redis
         }
 
         /// <summary>
-        /// A score bound as the server writes it: "-inf", "+inf", "(1.5" for an exclusive bound.
+        /// The score of an item added without one and the value of a string score: the first four
+        /// characters packed most significant first, as StackExchangeRedisClient.GetLexicalScore
+        /// computes it.
         /// </summary>
-        private static double Score(string text, out bool exclusive)
+        internal static double GetLexicalScore(string value)
         {
-            exclusive = text.StartsWith("(");
-            text = text.TrimStart('(');
-            if (text == "-inf") return double.NegativeInfinity;
-            if (text == "+inf" || text == "inf") return double.PositiveInfinity;
-            return double.Parse(text, CultureInfo.InvariantCulture);
+            int score = 0;
+            for (int i = 0; i < 4; i++)
+                score = (score << 8) + (value != null && i < value.Length ? value[i] : 0);
+            return score;
         }
 
         private SortedSetEntry[] RangeByScore(string setId, double from, double to, Exclude exclude, Order order, int? skip, int? take)
@@ -141,10 +141,7 @@ namespace ServiceStack.Redis
 
         private SortedSetEntry[] RangeByScore(string setId, string from, string to, Order order, int? skip, int? take)
         {
-            bool fromExclusive, toExclusive;
-            double start = Score(from, out fromExclusive), stop = Score(to, out toExclusive);
-            Exclude exclude = (fromExclusive ? Exclude.Start : Exclude.None) | (toExclusive ? Exclude.Stop : Exclude.None);
-            return Database.SortedSetRangeByScoreWithScores(setId, start, stop, exclude, order, skip ?? 0, take ?? -1);
+            return RangeByScore(setId, GetLexicalScore(from), GetLexicalScore(to), Exclude.None, order, skip, take);
         }
 
         private static List<string> Members(SortedSetEntry[] entries) { return entries.Select(e => (string)e.Element).ToList(); }
@@ -291,10 +288,7 @@ namespace ServiceStack.Redis
         #endregion
 
         #region Sorted sets
-        /// <summary>
-        /// Without a score the item is added at score 0, so such items sort by their text.
-        /// </summary>
-        public bool AddItemToSortedSet(string setId, string value) { return AddItemToSortedSet(setId, value, 0); }
+        public bool AddItemToSortedSet(string setId, string value) { return AddItemToSortedSet(setId, value, GetLexicalScore(value)); }
         public bool AddItemToSortedSet(string setId, string value, double score) { return Database.SortedSetAdd(setId, value, score); }
         public bool AddRangeToSortedSet(string setId, List<string> values, double score) { return Database.SortedSetAdd(setId, values.Select(v => new SortedSetEntry(v, score)).ToArray()) > 0; }
         public List<string> GetAllItemsFromSortedSet(string setId) { return Strings(Database.SortedSetRangeByRank(setId)); }
@@ -326,10 +320,7 @@ namespace ServiceStack.Redis
         public long GetSortedSetCount(string setId) { return Database.SortedSetLength(setId); }
         public long GetSortedSetCount(string setId, double fromScore, double toScore) { return Database.SortedSetLength(setId, fromScore, toScore); }
 
-        public long GetSortedSetCount(string setId, string fromStringScore, string toStringScore)
-        {
-            return RangeByScore(setId, fromStringScore, toStringScore, Order.Ascending, null, null).Length;
-        }
+        public long GetSortedSetCount(string setId, string fromStringScore, string toStringScore) { return Database.SortedSetLength(setId, GetLexicalScore(fromStringScore), GetLexicalScore(toStringScore)); }
 
         public double IncrementItemInSortedSet(string setId, string value, double incrementBy) { return Database.SortedSetIncrement(setId, value, incrementBy); }
         public bool RemoveItemFromSortedSet(string setId, string value) { return Database.SortedSetRemove(setId, value); }

@@ -197,7 +197,7 @@ namespace ServiceStack.Redis.Generic
         }
 
         /// <summary>
-        /// A list, or a sorted set whose items all have score 0.
+        /// A list, or a sorted set whose items have their text's lexical score.
         /// </summary>
         private class RedisList : IRedisList<T>, IRedisSortedSet<T>
         {
@@ -215,7 +215,10 @@ namespace ServiceStack.Redis.Generic
             public void Add(T item)
             {
                 if (sorted)
-                    owner.Database.SortedSetAdd(key, Serialize(item), 0);
+                {
+                    string value = Serialize(item);
+                    owner.Database.SortedSetAdd(key, value, RedisClient.GetLexicalScore(value));
+                }
                 else
                     owner.Database.ListRightPush(key, Serialize(item));
             }

@@ -56,8 +56,10 @@ namespace DotNet.Tests
         [Fact]
         public void GetByLocationAppliesTheCleanUpRules()
         {
-            var shenzhen = BaiduMapUtilities.GetByLocation("22.54", "113.93").Result.AddressComponent;
-            Assert.Equal(new[] { "广东省", "深圳市", "南山区" }, new[] { shenzhen.Province, shenzhen.City, shenzhen.District });
+            var result = BaiduMapUtilities.GetByLocation("22.54", "113.93").Result;
+            Assert.Equal("广东省深圳市南山区深南大道9988号", result.FormattedAddress);
+            var shenzhen = result.AddressComponent;
+            Assert.Equal(new[] { "广东省", "深圳市", "南山区", "9988号" }, new[] { shenzhen.Province, shenzhen.City, shenzhen.District, shenzhen.StreetNumber });
             var beijing = BaiduMapUtilities.GetByLocation("39.91", "116.40").Result.AddressComponent;
             Assert.Equal(new[] { "北京", "北京市" }, new[] { beijing.Province, beijing.City });
             Assert.Equal("仙桃市", BaiduMapUtilities.GetByLocation("30.36", "113.45").Result.AddressComponent.City);

@@ -84,6 +84,15 @@ namespace DotNet.Tests
         }
 
         [Fact]
+        public void UserByGUIDWithoutAKeyIsRefusedAndStoresNothing()
+        {
+            var manager = new UserByGUIDManager(dbHelper, userInfo);
+            var error = Assert.Throws<Microsoft.Data.Sqlite.SqliteException>(() => manager.Add(new UserByGUIDEntity { FullName = "No Key" }));
+            Assert.Equal(19, error.SqliteErrorCode);
+            Assert.Equal(0L, dbHelper.ExecuteScalar("SELECT COUNT(*) FROM UserByGUID", null));
+        }
+
+        [Fact]
         public void SetTableColumnsWritesSeventeenDescriptionsAndReplacesThemOnASecondRun()
         {
             Assert.Equal(17, new UserByIntManager(dbHelper).SetTableColumns());

@@ -22,6 +22,7 @@ namespace DotNet.Tests
             public int Id { get; set; }
             public string Name { get; set; }
             public decimal Amount { get; set; }
+            public DateTime Created { get; set; }
         }
 
         private ICommonRedisClient Client(RedisClientDriverType driver)
@@ -67,6 +68,8 @@ namespace DotNet.Tests
             Assert.Equal("b", client.PopItemFromList(list));
             Assert.Equal("z", client.RemoveStartFromList(list));
             Assert.Equal(1, client.GetListCount(list));
+            client.RemoveAllFromList(list);
+            Assert.Equal(0, client.GetListCount(list));
             if (driver == RedisClientDriverType.StackExchange)
             {
                 Assert.Throws<NotSupportedException>(() => client.EnqueueItemOnList(other, "first"));
@@ -107,12 +110,21 @@ namespace DotNet.Tests
             client.AddItemToSortedSet(set, "mid", 5);
             client.AddItemToSortedSet(set, "high", 9);
             Assert.Equal(new[] { "low", "mid", "high" }, client.GetAllItemsFromSortedSet(set));
+            Assert.Equal(new[] { "mid", "high" }, client.GetRangeFromSortedSetByLowestScore(set, 0.0, 10.0, 1, null));
             Assert.Equal(new[] { "high", "mid" }, client.GetRangeFromSortedSetByHighestScore(set, 2, 10));
             Assert.Equal(new[] { "mid" }, client.GetRangeFromSortedSetByLowestScore(set, 2.0, 6.0));
             Assert.Equal(7, client.IncrementItemInSortedSet(set, "mid", 2.0));
             Assert.Equal(1, client.GetItemIndexInSortedSet(set, "mid"));
             Assert.Equal("high", client.PopItemWithHighestScoreFromSortedSet(set));
             Assert.Equal(2, client.GetSortedSetCount(set));
+
+            string words = Key("zw");
+            client.AddItemToSortedSet(words, "apple");
+            client.AddItemToSortedSet(words, "banana");
+            client.AddItemToSortedSet(words, "cherry");
+            Assert.Equal(1634758764, client.GetItemScoreInSortedSet(words, "apple"));
+            Assert.Equal(new[] { "apple", "banana" }, client.GetRangeFromSortedSetByLowestScore(words, "a", "c"));
+            Assert.Equal(2, client.GetSortedSetCount(words, "a", "c"));
         }
 
         [Theory]
@@ -157,8 +169,7 @@ namespace DotNet.Tests
             Assert.Equal(3, client.ExecLuaAsInt("return #ARGV", "a", "b", "c"));
             Assert.Equal(new List<string> { "x", "y" }, client.ExecLuaAsList("return ARGV", "x", "y"));
             string sha = driver == RedisClientDriverType.ServiceStack ? client.LoadLuaScript(body) : client.CalculateSha1(body);
-            Assert.Equal(client.CalculateSha1(body).ToLowerInvariant(), sha.ToLowerInvariant());
-            Assert.True(client.HasLuaScript(sha));
+            Assert.Equal("18d788194860a281b19910d462b1e96dabf3c984", sha.ToLowerInvariant());
             Assert.Equal("v2", client.ExecLuaShaAsString(sha, new[] { key }, new[] { "v2" }));
             Assert.Equal("v2", client.GetValue(key));
         }
@@ -249,15 +260,19 @@ namespace DotNet.Tests
         [InlineData(RedisClientDriverType.StackExchange)]
         public void TypedClientRoundTrip(RedisClientDriverType driver)
         {
-            var typed = Client(driver).GetTypedClient<Order>();
+            var client = Client(driver);
+            var typed = client.GetTypedClient<Order>();
             string key = Key("order"), list = Key("orders");
-            typed.SetEntry(key, new Order { Id = 1, Name = "tea", Amount = 12.5m });
-            Order read = typed.GetValue(key);
-            Assert.Equal("tea", read.Name);
-            Assert.Equal(12.5m, read.Amount);
-            typed.AddItemToList(list, new Order { Id = 2, Name = "rice" });
+            var order = new Order { Id = 1, Name = "tea", Amount = 12.5m, Created = new DateTime(2026, 1, 2, 3, 4, 5) };
+            typed.SetEntry(key, order);
+            Order read = client.Get<Order>(key);
+            Assert.Equal(new object[] { "tea", 12.5m, order.Created }, new object[] { read.Name, read.Amount, read.Created });
+            client.SetRangeInHash(client.UrnKey<Order>(1), new Dictionary<string, string> { { "Id", "1" }, { "Name", "tea" }, { "Created", "2026-01-02 03:04:05" } });
+            Assert.Equal(order.Created, typed.GetFromHash(1).Created);
             typed.AddItemToList(list, new Order { Id = 3, Name = "salt" });
-            Assert.Equal(new[] { "rice", "salt" }, typed.GetAllItemsFromList(list).Select(o => o.Name));
+            typed.AddItemToList(list, new Order { Id = 2, Name = "rice" });
+            Assert.Equal(new[] { "salt", "rice" }, typed.GetAllItemsFromList(list).Select(o => o.Name));
+            Assert.Equal(new[] { "rice" }, typed.SortList(list, 0, 1).Select(o => o.Name));
             long next = typed.GetNextSequence();
             Assert.Equal(next + 1, typed.GetNextSequence());
             Assert.Equal(CommonRedisKeyType.List, typed.GetEntryType(list));

@@ -1094,8 +1094,7 @@ namespace DotNet.Utilities.CommonRedis
         public override List<string> GetRangeFromSortedSetByHighestScore(string setId, long fromScore, long toScore, int? skip, int? take)
         {
             var retVal = new List<string>();
-            // A null take becomes 0.
-            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0);
+            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1);
             if (array != null)
                 retVal.AddRange(array.ToStringArray());
             return retVal;
@@ -1103,7 +1102,7 @@ namespace DotNet.Utilities.CommonRedis
         public override List<string> GetRangeFromSortedSetByHighestScore(string setId, double fromScore, double toScore, int? skip, int? take)
         {
             var retVal = new List<string>();
-            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0);
+            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1);
             if (array != null)
                 retVal.AddRange(array.ToStringArray());
             return retVal;
@@ -1113,7 +1112,7 @@ namespace DotNet.Utilities.CommonRedis
             double fromScore = GetLexicalScore(fromStringScore);
             double toScore = GetLexicalScore(toStringScore);
             var retVal = new List<string>();
-            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0);
+            var array = _Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1);
             if (array != null)
                 retVal.AddRange(array.ToStringArray());
             return retVal;
@@ -1146,17 +1145,17 @@ namespace DotNet.Utilities.CommonRedis
         }
         public override List<string> GetRangeFromSortedSetByLowestScore(string setId, long fromScore, long toScore, int? skip, int? take)
         {
-            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringArray());
+            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringArray());
         }
         public override List<string> GetRangeFromSortedSetByLowestScore(string setId, double fromScore, double toScore, int? skip, int? take)
         {
-            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringArray());
+            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringArray());
         }
         public override List<string> GetRangeFromSortedSetByLowestScore(string setId, string fromStringScore, string toStringScore, int? skip, int? take)
         {
             double fromScore = GetLexicalScore(fromStringScore);
             double toScore = GetLexicalScore(toStringScore);
-            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringArray());
+            return new List<string>(_Database.SortedSetRangeByScore(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringArray());
         }
         public override List<string> GetRangeFromSortedSetDesc(string setId, int fromRank, int toRank)
         {
@@ -1182,18 +1181,17 @@ namespace DotNet.Utilities.CommonRedis
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByHighestScore(string setId, double fromScore, double toScore, int? skip, int? take)
         {
-            // Unlike the sibling overloads, a null take here becomes -1, which means no limit.
             return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByHighestScore(string setId, long fromScore, long toScore, int? skip, int? take)
         {
-            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringDictionary();
+            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByHighestScore(string setId, string fromStringScore, string toStringScore, int? skip, int? take)
         {
             double fromScore = GetLexicalScore(fromStringScore);
             double toScore = GetLexicalScore(toStringScore);
-            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringDictionary();
+            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Descending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByLowestScore(string setId, double fromScore, double toScore)
         {
@@ -1211,17 +1209,17 @@ namespace DotNet.Utilities.CommonRedis
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByLowestScore(string setId, long fromScore, long toScore, int? skip, int? take)
         {
-            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringDictionary();
+            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByLowestScore(string setId, double fromScore, double toScore, int? skip, int? take)
         {
-            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringDictionary();
+            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetByLowestScore(string setId, string fromStringScore, string toStringScore, int? skip, int? take)
         {
             double fromScore = GetLexicalScore(fromStringScore);
             double toScore = GetLexicalScore(toStringScore);
-            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : 0).ToStringDictionary();
+            return _Database.SortedSetRangeByScoreWithScores(setId, fromScore, toScore, Exclude.None, Order.Ascending, skip.HasValue ? skip.Value : 0, take.HasValue ? take.Value : -1).ToStringDictionary();
         }
         public override IDictionary<string, double> GetRangeWithScoresFromSortedSetDesc(string setId, int fromRank, int toRank)
         {
@@ -1779,9 +1777,9 @@ namespace DotNet.Utilities.CommonRedis
         /// <param name="listId"></param>
         public override void RemoveAllFromList(string listId)
         {
-            // Start -1 and end 0 leave an empty range, so the server removes every element and
+            // Start 1 and end 0 leave an empty range, so the server removes every element and
             // with them the key.
-            _Database.ListTrim(listId, -1, 0);
+            _Database.ListTrim(listId, 1, 0);
         }
         /// <summary>
         /// 清空加载到redis服务器的所有lua代码。

@@ -427,8 +427,8 @@ namespace DotNet.Utilities.CommonRedis.Generic
         }
 
         /// <summary>
-        /// String scores pass Redis range syntax through as written, such as "-inf", "+inf" or "(5"
-        /// for a bound that excludes 5.
+        /// Each string score stands for its lexical score: the first four characters packed into
+        /// one number, the score an item added without one gets.
         /// </summary>
         public override List<T> GetRangeFromSortedSetByHighestScore(string setId, string fromStringScore, string toStringScore)
         {
@@ -458,8 +458,7 @@ namespace DotNet.Utilities.CommonRedis.Generic
         }
 
         /// <summary>
-        /// String scores pass Redis range syntax through, so exclusive bounds and infinities are
-        /// allowed.
+        /// Each string score stands for its lexical score, as in the highest-score overload.
         /// </summary>
         public override List<T> GetRangeFromSortedSetByLowestScore(string setId, string fromStringScore, string toStringScore)
         {
