@@ -13,7 +13,7 @@ namespace DotNet.Utilities
         /// </summary>
         public static T FastFromJson<T>(string json)
         {
-            using (JsConfig.With(new Config { PropertyConvention = PropertyConvention.Lenient, IncludePublicFields = true }))
+            using (LenientScope())
             {
                 return JsonSerializer.DeserializeFromString<T>(json);
             }
@@ -21,10 +21,18 @@ namespace DotNet.Utilities
 
         public static string FastToJson(object value)
         {
-            using (JsConfig.With(new Config { PropertyConvention = PropertyConvention.Lenient, IncludePublicFields = true }))
+            using (LenientScope())
             {
                 return JsonSerializer.SerializeToString(value);
             }
+        }
+
+        /// <summary>
+        /// 读写共用的设置：名称宽松匹配，含公共字段
+        /// </summary>
+        private static JsConfigScope LenientScope()
+        {
+            return JsConfig.With(new Config { PropertyConvention = PropertyConvention.Lenient, IncludePublicFields = true });
         }
     }
 }
