@@ -449,41 +449,26 @@ namespace ServiceStack.Redis
         }
 
         /// <summary>
-        /// Stores each public property of the entity as a field of the hash under its URN key.
+        /// Stores the entity's JSON, read as a string dictionary, as the fields of the hash under its URN key.
         /// </summary>
         public void StoreAsHash<T>(T entity)
         {
-            var fields = typeof(T).GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
-                .Select(p => new HashEntry(p.Name, ToHashValue(p.GetValue(entity)))).ToArray();
+            var fields = JsonSerializer.DeserializeFromString<Dictionary<string, string>>(JsonSerializer.SerializeToString(entity))
+                .Select(p => new HashEntry(p.Key, p.Value ?? "")).ToArray();
             Database.HashSet(IdUtils.CreateUrn(entity), fields);
             Database.SetAdd("ids:" + typeof(T).Name, IdUtils.GetId(entity).ToString());
         }
 
+        /// <summary>
+        /// Reads the hash as a string dictionary, then through JSON into T.
+        /// </summary>
         public T GetFromHash<T>(object id)
         {
             var entries = Database.HashGetAll(IdUtils.CreateUrn<T>(id));
             if (entries.Length == 0)
                 return default(T);
-            T entity = Activator.CreateInstance<T>();
-            foreach (var entry in entries)
-            {
-                var property = typeof(T).GetProperty(entry.Name);
-                if (property != null && property.CanWrite)
-                    property.SetValue(entity, FromHashValue(entry.Value, property.PropertyType));
-            }
-            return entity;
-        }
-
-        private static string ToHashValue(object value)
-        {
-            return value == null ? "" : value as string ?? JsonSerializer.SerializeToString(value, value.GetType());
-        }
-
-        private static object FromHashValue(string value, Type type)
-        {
-            if (type == typeof(string))
-                return value;
-            return value == "" ? null : JsonSerializer.DeserializeFromString(value, type);
+            var fields = entries.ToDictionary(e => (string)e.Name, e => (string)e.Value);
+            return JsonSerializer.DeserializeFromString<T>(JsonSerializer.SerializeToString(fields));
         }
 
         public IRedisTypedClient<T> As<T>()

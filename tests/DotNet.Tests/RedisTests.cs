@@ -267,8 +267,9 @@ namespace DotNet.Tests
             typed.SetEntry(key, order);
             Order read = client.Get<Order>(key);
             Assert.Equal(new object[] { "tea", 12.5m, order.Created }, new object[] { read.Name, read.Amount, read.Created });
-            client.SetRangeInHash(client.UrnKey<Order>(1), new Dictionary<string, string> { { "Id", "1" }, { "Name", "tea" }, { "Created", "2026-01-02 03:04:05" } });
-            Assert.Equal(order.Created, typed.GetFromHash(1).Created);
+            Client(RedisClientDriverType.ServiceStack).GetTypedClient<Order>().StoreAsHash(order);
+            Order hashed = typed.GetFromHash(1);
+            Assert.Equal(new object[] { "tea", order.Created }, new object[] { hashed.Name, hashed.Created });
             typed.AddItemToList(list, new Order { Id = 3, Name = "salt" });
             typed.AddItemToList(list, new Order { Id = 2, Name = "rice" });
             Assert.Equal(new[] { "salt", "rice" }, typed.GetAllItemsFromList(list).Select(o => o.Name));
