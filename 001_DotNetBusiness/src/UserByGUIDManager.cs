@@ -75,8 +75,8 @@ namespace DotNet.Business
         /// <returns>主键</returns>
         public string Add(UserByGUIDEntity userByGUIDEntity, bool identity)
         {
-            // Identity stays set on the manager. AddEntity can still turn it off when the entity
-            // already carries a UserId.
+            // Identity stays set on the manager. AddEntity still inserts the entity's own UserId,
+            // without Identity, when the entity carries one.
             this.Identity = identity;
             return this.AddEntity(userByGUIDEntity);
         }
@@ -114,15 +114,16 @@ namespace DotNet.Business
             {
                 returnResult = userByGUIDEntity.UserId.ToString();
             }
-            // A supplied UserId forces an explicit key insert. Identity is cleared on the manager
-            // itself, so later Add calls on this instance also run without it.
+            // A supplied UserId forces an explicit key insert for this call only; the manager's
+            // Identity is left as it is for later Add calls.
+            bool identity = this.Identity;
             if (userByGUIDEntity.UserId != null)
             {
-                this.Identity = false;
+                identity = false;
             }
-            SQLBuilder sqlBuilder = new SQLBuilder(this.DbHelper, this.Identity,this.ReturnId);
+            SQLBuilder sqlBuilder = new SQLBuilder(this.DbHelper, identity,this.ReturnId);
             sqlBuilder.BeginInsert(this.CurrentTableName, UserByGUIDTable.FieldUserId);
-            if (!this.Identity)
+            if (!identity)
             {
                 // With Identity off, UserId is written as given; a null UserId reaches the insert
                 // unchanged.
@@ -139,7 +140,7 @@ namespace DotNet.Business
                 }
                 else
                 {
-                    if (this.Identity && this.DbHelper.CurrentDataBaseType == DataBaseType.Oracle)
+                    if (identity && this.DbHelper.CurrentDataBaseType == DataBaseType.Oracle)
                     {
                         sqlBuilder.SetValue(UserByGUIDTable.FieldUserId, userByGUIDEntity.UserId);
                     }
@@ -163,7 +164,7 @@ namespace DotNet.Business
             sqlBuilder.SetDBNow(UserByGUIDTable.FieldModifyDate);
             // Identity can only still be true here if UserId was null, so only then is the
             // generated key read back.
-            if (this.DbHelper.CurrentDataBaseType == DataBaseType.SqlServer && this.Identity)
+            if (this.DbHelper.CurrentDataBaseType == DataBaseType.SqlServer && identity)
             {
                 returnResult = sqlBuilder.EndInsert().ToString();
             }

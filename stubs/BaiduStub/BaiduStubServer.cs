@@ -1,7 +1,8 @@
 // Stand-in for the Baidu geocoder, coordinate conversion and weather services and the Taobao IP
 // service, which these machines cannot reach. It answers from places.json: the geocoder by
 // address or by the nearest place, the conversions by the published GCJ-02 and BD-09 formulas,
-// the weather by city, the IP service by range. Status 0 when found, 1 when not.
+// the weather by city, the IP service by range. Status 0 when found, 1 when not, 2 for a
+// parameter it cannot read; a location far from every place has empty address fields.
 // Callers keep their URLs and reach it as an HTTP proxy (http_proxy, WebRequest.DefaultWebProxy).
 using System;
 using System.IO;
@@ -78,14 +79,22 @@ namespace BaiduStub
         {
             if (!string.IsNullOrEmpty(location))
             {
-                double[] latLng = location.Split(',').Select(double.Parse).ToArray();
-                JsonNode place = Nearest(data, latLng[0], latLng[1]);
+                string[] parts = location.Split(',');
+                if (parts.Length != 2 || !double.TryParse(parts[0], out double lat) || !double.TryParse(parts[1], out double lng))
+                {
+                    return Json(new JsonObject { ["status"] = 2, ["msg"] = "Parameter Invalid" });
+                }
+                JsonNode place = Nearest(data, lat, lng);
+                if (Math.Abs((double)place["lat"] - lat) > 1 || Math.Abs((double)place["lng"] - lng) > 1)
+                {
+                    place = data["nowhere"];
+                }
                 return Json(new JsonObject
                 {
                     ["status"] = 0,
                     ["result"] = new JsonObject
                     {
-                        ["location"] = new JsonObject { ["lng"] = latLng[1], ["lat"] = latLng[0] },
+                        ["location"] = new JsonObject { ["lng"] = lng, ["lat"] = lat },
                         ["formatted_address"] = (string)place["province"] + (string)place["city"] + (string)place["district"] + (string)place["street"] + (string)place["streetNumber"],
                         ["business"] = (string)place["business"],
                         ["addressComponent"] = new JsonObject
@@ -99,6 +108,10 @@ namespace BaiduStub
                         ["cityCode"] = (int)place["cityCode"]
                     }
                 });
+            }
+            if (string.IsNullOrEmpty(address))
+            {
+                return Json(new JsonObject { ["status"] = 2, ["msg"] = "Parameter Invalid" });
             }
             JsonNode found = data["places"].AsArray().FirstOrDefault(p => (string)p["address"] == address);
             if (found == null)

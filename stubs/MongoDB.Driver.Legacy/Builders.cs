@@ -29,7 +29,7 @@ namespace MongoDB.Driver.Builders
     {
         private readonly BsonDocument document;
 
-        internal QueryDocument(BsonDocument document)
+        public QueryDocument(BsonDocument document)
         {
             this.document = document;
         }
@@ -93,6 +93,7 @@ namespace MongoDB.Driver.Builders
         public CollectionOptionsBuilder SetCapped(bool value) { document["capped"] = value; return this; }
         public CollectionOptionsBuilder SetMaxDocuments(long value) { document["max"] = value; return this; }
         public CollectionOptionsBuilder SetMaxSize(long value) { document["size"] = value; return this; }
+        public CollectionOptionsBuilder SetValidator(IMongoQuery value) { document["validator"] = value.ToBsonDocument(); return this; }
         public CollectionOptionsBuilder SetValidationAction(DocumentValidationAction value) { document["validationAction"] = value.ToString().ToLowerInvariant(); return this; }
         public CollectionOptionsBuilder SetValidationLevel(DocumentValidationLevel value) { document["validationLevel"] = value.ToString().ToLowerInvariant(); return this; }
 

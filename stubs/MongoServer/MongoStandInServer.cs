@@ -3,6 +3,7 @@
 // collections in memory. It speaks the wire protocol's OP_QUERY handshake and OP_MSG, with the
 // commands MongoDbHelper's calls send: hello, insert, update, delete, find, count,
 // listCollections, listIndexes, create, drop, createIndexes, and moveChunk and split on admin.
+// An insert is checked against the collection's validator unless validation is off or warns.
 // MongoDB.Bson reads and writes the documents.
 using System;
 using System.Collections.Generic;
@@ -305,6 +306,8 @@ namespace MongoServer
         private BsonDocument Insert(string db, BsonDocument command)
         {
             var collection = GetCollection(db, command[0].AsString, true);
+            var validator = collection.Options.GetValue("validator", null) as BsonDocument;
+            bool validate = validator != null && collection.Options.GetValue("validationLevel", "strict") != "off" && collection.Options.GetValue("validationAction", "error") == "error";
             var writeErrors = new BsonArray();
             int n = 0, index = 0;
             foreach (BsonDocument document in command["documents"].AsBsonArray)
@@ -313,6 +316,8 @@ namespace MongoServer
                     document.InsertAt(0, new BsonElement("_id", ObjectId.GenerateNewId()));
                 if (collection.Documents.Any(d => Equal(d["_id"], document["_id"])))
                     writeErrors.Add(new BsonDocument { { "index", index }, { "code", 11000 }, { "errmsg", "E11000 duplicate key error collection: " + db + "." + command[0].AsString + " index: _id_ dup key: { _id: " + document["_id"].ToJson() + " }" } });
+                else if (validate && !Matches(document, validator))
+                    writeErrors.Add(new BsonDocument { { "index", index }, { "code", 121 }, { "errmsg", "Document failed validation" } });
                 else
                 {
                     collection.Documents.Add(document);

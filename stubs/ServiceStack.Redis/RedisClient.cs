@@ -128,7 +128,7 @@ namespace ServiceStack.Redis
         /// </summary>
         internal static double GetLexicalScore(string value)
         {
-            int score = 0;
+            long score = 0;
             for (int i = 0; i < 4; i++)
                 score = (score << 8) + (value != null && i < value.Length ? value[i] : 0);
             return score;

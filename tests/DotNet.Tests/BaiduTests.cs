@@ -51,6 +51,7 @@ namespace DotNet.Tests
             Assert.Equal(39.915119, beijing.Result.Location.Lat);
             Assert.Equal(22.540503, BaiduMapUtilities.GetByAddress("广东省深圳市南山区深南大道").Result.Location.Lat);
             Assert.Null(BaiduMapUtilities.GetByAddress("火星基地一号"));
+            Assert.Null(BaiduMapUtilities.GetByAddress(""));
         }
 
         [Fact]
@@ -64,6 +65,8 @@ namespace DotNet.Tests
             Assert.Equal(new[] { "北京", "北京市" }, new[] { beijing.Province, beijing.City });
             Assert.Equal("仙桃市", BaiduMapUtilities.GetByLocation("30.36", "113.45").Result.AddressComponent.City);
             Assert.Equal("东莞市", BaiduMapUtilities.GetByLocation("23.02", "113.75").Result.AddressComponent.District);
+            Assert.Null(BaiduMapUtilities.GetByLocation("北纬", "东经"));
+            Assert.Equal("", BaiduMapUtilities.GetByLocation("10.0", "160.0").Result.AddressComponent.Province);
         }
 
         [Fact]

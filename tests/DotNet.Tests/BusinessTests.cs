@@ -68,12 +68,12 @@ namespace DotNet.Tests
         }
 
         [Fact]
-        public void UserByGUIDWithASuppliedIdReturnsItAndRunsWithoutIdentity()
+        public void UserByGUIDWithASuppliedIdReturnsItAndKeepsIdentityForLaterAdds()
         {
             var manager = new UserByGUIDManager(dbHelper, userInfo);
             string id = Guid.NewGuid().ToString();
             Assert.Equal(id, manager.Add(new UserByGUIDEntity { UserId = id, FullName = "Guid" }, true));
-            Assert.False(manager.Identity);
+            Assert.True(manager.Identity);
             var entity = manager.GetEntity(id);
             Assert.Equal("Guid", entity.FullName);
             entity.Salary = 10m;

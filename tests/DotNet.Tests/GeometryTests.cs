@@ -10,10 +10,10 @@ namespace DotNet.Tests
         [Fact]
         public void AngleByRectSizeFollowsTheQuadrantAndGivesTheDefaultAtTheCentre()
         {
-            Assert.Equal(Math.PI / 2, APTranslate.CalculateAngleOfPointByRectSize(new Point(50, 100), 100, 100), 9);
-            Assert.Equal(Math.PI / 4, APTranslate.CalculateAngleOfPointByRectSize(new Point(100, 100), 100, 100), 9);
-            Assert.Equal(Math.PI * 1.75, APTranslate.CalculateAngleOfPointByRectSize(new Point(100, 0), 100, 100), 9);
-            Assert.Equal(Math.PI * 1.25, APTranslate.CalculateAngleOfPointByRectSize(new Point(0, 0), 100, 100), 9);
+            Assert.Equal(Math.PI / 2, APTranslate.CalculateAngleOfPointByRectSize(new Point(50, 0), 100, 100), 9);
+            Assert.Equal(Math.PI / 4, APTranslate.CalculateAngleOfPointByRectSize(new Point(100, 0), 100, 100), 9);
+            Assert.Equal(Math.PI * 1.75, APTranslate.CalculateAngleOfPointByRectSize(new Point(100, 100), 100, 100), 9);
+            Assert.Equal(Math.PI * 1.25, APTranslate.CalculateAngleOfPointByRectSize(new Point(0, 100), 100, 100), 9);
             Assert.Equal(7.5, APTranslate.CalculateAngleOfPointByRectSize(new Point(50, 50), 100, 100, 7.5));
         }
 

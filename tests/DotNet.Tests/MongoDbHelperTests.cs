@@ -156,6 +156,9 @@ namespace DotNet.Tests
             Assert.True(options["capped"].AsBoolean);
             Assert.Equal(20, options["max"].ToInt64());
             Assert.Equal(0, helper.GetCollectionRecordCount("Capped" + table));
+            Assert.True(helper.CreateTable("Shop", "Valid" + table, validator: "{ Amount: { $gte: 0 } }", dvl: DocumentValidationLevel.Strict).Ok);
+            helper.Insert("Valid" + table, NewBill("1", 1, 5));
+            Assert.Throws<MongoWriteException>(() => helper.Insert("Valid" + table, NewBill("2", 1, -5)));
 
             helper.CreateIndex(table, "Name");
             helper.CreateIndex(table, "ix_company", new[] { "Name" }, new[] { "CompanyId" }, timeToLive: TimeSpan.FromHours(1));

@@ -99,6 +99,9 @@ namespace DotNet.Tests
             Assert.Throws<NotSupportedException>(() => ReadValue(new ToStringSerializer(), true));
             Assert.Throws<Exception>(() => ReadValue(new ToDateTimeSerializer(), -1L));
             Assert.Equal(0L, ReadValue(new ToLongSerializer(), true));
+            var row = Read(new BsonDocument { { "Count", new BsonDocument("n", 1) }, { "Age", 41 } });
+            Assert.Equal(0L, row.Count);
+            Assert.Equal(41, row.Age);
         }
     }
 }

@@ -46,6 +46,7 @@ namespace DotNet.Tests
             Assert.Equal("hello", client.GetValue(key));
             Assert.Equal(7, client.AppendToValue(key, " x"));
             Assert.False(client.SetEntryIfNotExists(key, "other"));
+            Assert.False(client.SetEntryIfNotExists(key, "other", TimeSpan.FromMinutes(1)));
             Assert.Equal("hello x", client[key]);
             Assert.Equal(5, client.IncrementValueBy(counter, 5));
             Assert.Equal(4, client.DecrementValue(counter));
@@ -65,6 +66,10 @@ namespace DotNet.Tests
             client.AddRangeToList(list, new List<string> { "a", "b" });
             client.PrependItemToList(list, "z");
             Assert.Equal(new[] { "z", "a", "b" }, client.GetAllItemsFromList(list));
+            client.PrependRangeToList(other, new List<string> { "1", "2", "3", "4", "5", "6", "7", "8" });
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8" }, client.GetAllItemsFromList(other));
+            Assert.Equal(new[] { "3", "4" }, client.GetSortedEntryValues(other, 2, 2));
+            client.RemoveAllFromList(other);
             Assert.Equal("b", client.PopItemFromList(list));
             Assert.Equal("z", client.RemoveStartFromList(list));
             Assert.Equal(1, client.GetListCount(list));
@@ -125,6 +130,8 @@ namespace DotNet.Tests
             Assert.Equal(1634758764, client.GetItemScoreInSortedSet(words, "apple"));
             Assert.Equal(new[] { "apple", "banana" }, client.GetRangeFromSortedSetByLowestScore(words, "a", "c"));
             Assert.Equal(2, client.GetSortedSetCount(words, "a", "c"));
+            client.AddItemToSortedSet(words, "été");
+            Assert.Equal("été", client.GetAllItemsFromSortedSet(words).Last());
         }
 
         [Theory]
@@ -233,8 +240,9 @@ namespace DotNet.Tests
             {
                 client.SetEntry(key, "queued", TimeSpan.FromMinutes(1));
                 client.SetEntryInHash(hash, "f", "v");
+                client.GetValue(Key("missing"));
                 client.GetValue(key);
-                Assert.Equal(new object[] { true, true, "queued" }, client.ExcePipeline());
+                Assert.Equal(new object[] { true, true, null, "queued" }, client.ExcePipeline());
             }
             Assert.Equal("queued", client.GetValue(key));
             Assert.Equal("v", client.GetValueFromHash(hash, "f"));
@@ -250,9 +258,47 @@ namespace DotNet.Tests
             Assert.True(client.GeoAdd(key, 117.200983, 39.084158, "tianjin"));
             Assert.True(client.GeoAdd(key, 121.473701, 31.230416, "shanghai"));
             Assert.InRange(client.GeoDistance(key, "beijing", "tianjin", false).Value, 100, 130);
+            string other = Key("geo");
+            client.GeoAdd(other, 117.200983, 39.084158, "tianjin");
+            Assert.Equal(client.GeoDistance(key, "beijing", "tianjin").Value, client.GeoDistance(key, "beijing", other, "tianjin").Value, 0);
+            Assert.Null(client.GeoDistance(key, "beijing", other, "shanghai"));
             var near = client.GeoRadius(key, 116.4, 39.9, 200, false);
             Assert.Equal(new[] { "beijing", "tianjin" }, near.Select(p => p.Member));
             Assert.InRange(near[0].Position.Longitude, 116.39, 116.40);
+        }
+
+        private long[] Connections(string name)
+        {
+            using (var admin = StackExchange.Redis.ConnectionMultiplexer.Connect(server.Host + ",allowAdmin=true"))
+                return admin.GetServer(server.Host).ClientList().Where(c => c.Name == name).Select(c => c.Id).ToArray();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void ClusterDownReplacesTheCommandConnectionEachTimeAndDisposeClosesIt()
+        {
+            string name = Key("probe");
+            var client = (StackExchangeRedisClient)new CommonRedisClientManager(server.Host + ",name=" + name, RedisClientDriverType.StackExchange).GetClient();
+            int reconnected = 0;
+            client.OnReConnected += (sender, e) => System.Threading.Interlocked.Increment(ref reconnected);
+            string key = Key("rc");
+            client.SetEntry(key, "kept");
+            long[] before = Connections(name);
+            for (int outage = 1; outage <= 2; outage++)
+            {
+                Assert.Throws<StackExchange.Redis.RedisServerException>(() => client.ExecLuaAsString("return redis.error_reply('CLUSTERDOWN The cluster is down')"));
+                WaitFor(() => reconnected == outage);
+                Assert.Equal("kept", client.GetValue(key));
+            }
+            WaitFor(() => !Connections(name).Intersect(before).Any());
+            client.Dispose();
+            WaitFor(() => Connections(name).Length == 0);
         }
 
         [Theory]

@@ -12,10 +12,9 @@ namespace DotNet.Utilities
         /// </summary>
         public static double CalculateAngleOfPointByRectSize(Point pt, int width, int height,double defauletResult=0)
         {
-            // qy here is pt.Y minus centre, so positive means below the centre on screen; the
-            // quadrant offsets below therefore run the other way from
+            // qy here is centre minus pt.Y, so positive means above the centre on screen, as in
             // CalculateAngleOfPointByCenterPoint.
-            double qy = pt.Y - height / 2.0;
+            double qy = height / 2.0 - pt.Y;
             double qx = pt.X - width / 2.0;
             double qp = (double)Math.Sqrt(Math.Pow(pt.Y - height / 2.0, 2) + Math.Pow(pt.X - width / 2.0, 2));
             // Guards the divisions below, which would give NaN for a zero distance.
@@ -24,9 +23,9 @@ namespace DotNet.Utilities
                 return defauletResult;
             }
             // Each branch folds the quadrant into a base offset plus acos or asin of
-            // |dx|/distance. Example: width=height=100, pt=(50,100) gives qy=50, qx=0, so
+            // |dx|/distance. Example: width=height=100, pt=(50,0) gives qy=50, qx=0, so
             // asin(0)+π/2 = π/2.
-            if (qy > 0)
+            if (qy >= 0)
             {
                 if (qx > 0)
                     return Math.Acos(Math.Abs(pt.X - width / 2.0) / Math.Abs(Math.Sqrt(Math.Pow(pt.Y - height / 2.0, 2) + Math.Pow(pt.X - width / 2.0, 2))));
@@ -51,8 +50,8 @@ namespace DotNet.Utilities
             double qy = cy - pt.Y;
             double qx = pt.X - cx;
             // There is no zero-distance check here, unlike CalculateAngleOfPointByRectSize. A
-            // point equal to the centre lands in the last branch, and 0/0 yields NaN.
-            if (qy > 0)
+            // point equal to the centre lands in the second branch, and 0/0 yields NaN.
+            if (qy >= 0)
             {
                 if (qx > 0)
                     return Math.Acos(Math.Abs(pt.X - cx) / Math.Abs(Math.Sqrt(Math.Pow(cy - pt.Y, 2) + Math.Pow(pt.X - cx, 2))));
@@ -61,8 +60,6 @@ namespace DotNet.Utilities
             }
             else
             {
-                // Points on the horizontal axis (qy=0) with qx>0 land here and give asin(1)+1.5π =
-                // 2π rather than 0.
                 if (qx > 0)
                     return Math.Asin(Math.Abs(pt.X - cx) / Math.Abs(Math.Sqrt(Math.Pow(cy - pt.Y, 2) + Math.Pow(pt.X - cx, 2)))) + 1.5 * Math.PI;
                 else
@@ -77,7 +74,7 @@ namespace DotNet.Utilities
         {
             double qy = cy - pty;
             double qx = ptx - cx;
-            if (qy > 0)
+            if (qy >= 0)
             {
                 if (qx > 0)
                     return Math.Acos(Math.Abs(ptx - cx) / Math.Abs(Math.Sqrt(Math.Pow(cy - pty, 2) + Math.Pow(ptx - cx, 2))));

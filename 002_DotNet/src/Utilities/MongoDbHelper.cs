@@ -1236,8 +1236,9 @@ namespace DotNet.Utilities
                 collectOptions.SetMaxSize(maxSize);
             }
 
-            if (string.IsNullOrEmpty(validator))
+            if (!string.IsNullOrEmpty(validator))
             {
+                collectOptions.SetValidator(new QueryDocument(BsonDocument.Parse(validator)));
                 collectOptions.SetValidationAction(dva);
                 collectOptions.SetValidationLevel(dvl);
             }

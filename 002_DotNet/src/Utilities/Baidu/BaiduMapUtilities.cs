@@ -41,7 +41,7 @@ namespace DotNet.Utilities.Baidu
                         var model = JsonUtilities.FastFromJson<BaiduBackEntity>(reString);
                         // The body is parsed twice: first to read the status, then as the location
                         // type.
-                        if (model != null && model.Status == 1)
+                        if (model != null && model.Status != 0)
                         {
                             return null;
                         }
@@ -50,8 +50,9 @@ namespace DotNet.Utilities.Baidu
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NLogHelper.Error(ex, "通过地址获取坐标异常了，请求：address:" + address);
                 return null;
             }
             return null;
@@ -80,8 +81,12 @@ namespace DotNet.Utilities.Baidu
                 if (!string.IsNullOrEmpty(reString))
                 {
                     var entity = JsonUtilities.FastFromJson<BaiduAddressEntity>(reString);
+                    if (entity.Status != 0)
+                    {
+                        return null;
+                    }
                     /*过滤百度不精准的值*/
-                    if (entity.Result.AddressComponent.City == entity.Result.AddressComponent.Province)
+                    if (!string.IsNullOrEmpty(entity.Result.AddressComponent.Province) && entity.Result.AddressComponent.City == entity.Result.AddressComponent.Province)
                     {
                         entity.Result.AddressComponent.Province = entity.Result.AddressComponent.Province.Substring(0, entity.Result.AddressComponent.Province.Length - 1);
                         return entity;

@@ -29,8 +29,9 @@ namespace DotNet.Utilities.Baidu
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NLogHelper.Error(ex, "GetWeatherByIP异常");
                 return null;
             }
             return null;

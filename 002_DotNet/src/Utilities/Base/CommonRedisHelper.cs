@@ -20,11 +20,9 @@ namespace DotNet.Utilities.Base
         /// <summary>
         /// 连接字符串
         /// </summary>
-        public CommonRedisHelper()
+        static CommonRedisHelper()
         {
-            // The fallback is written to the static field, so it applies only from the first
-            // construction onward; static members used before any instance is built see the
-            // configured value, which may be empty.
+            // Being a static constructor, this fallback runs before any static member is used.
             if (string.IsNullOrWhiteSpace(connectionString))
             {
                 connectionString = "127.0.0.1:6379";
@@ -39,6 +37,7 @@ namespace DotNet.Utilities.Base
         /// 用于跟踪数 60%幷发锁定
         /// </summary>
         private static CommonRedisClientManager _instanceTrack = null;
+        private static readonly object _InstanceLock = new object();
         /// <summary>
         /// 用于跟踪数 60%幷发锁定
         /// </summary>
@@ -46,11 +45,13 @@ namespace DotNet.Utilities.Base
         {
             get
             {
-                // The null check is not synchronized, so two threads arriving together can each
-                // build a manager and one of them is lost.
-                if (_instanceTrack == null)
+                // The check runs under a lock, so threads arriving together share one manager.
+                lock (_InstanceLock)
                 {
-                    _instanceTrack = new CommonRedisClientManager(connectionString, RedisClientDriverType.ServiceStack);
+                    if (_instanceTrack == null)
+                    {
+                        _instanceTrack = new CommonRedisClientManager(connectionString, RedisClientDriverType.ServiceStack);
+                    }
                 }
                 return _instanceTrack;
             }
@@ -66,10 +67,13 @@ namespace DotNet.Utilities.Base
         {
             // One client is shared by all callers and Db is set only once, so anyone who changes
             // Db changes it for every caller.
-            if (_Client == null)
+            lock (_InstanceLock)
             {
-                 _Client = InstanceTrack.GetClient();
-                _Client.Db = db;
+                if (_Client == null)
+                {
+                     _Client = InstanceTrack.GetClient();
+                    _Client.Db = db;
+                }
             }
             return _Client;
         }
@@ -96,6 +100,7 @@ namespace DotNet.Utilities.Base
         /// 队列数 60%幷发锁定
         /// </summary>
         private static CommonRedisClientManager _instance = null;
+        private static readonly object _InstanceLock = new object();
 
         /// <summary>
         /// 链接字符串
@@ -103,7 +108,7 @@ namespace DotNet.Utilities.Base
         static CommonClusterRedisHelper()
         {
             // Being a static constructor, this fallback runs before any static member is used,
-            // unlike the instance constructor in CommonRedisHelper.
+            // as in CommonRedisHelper.
             if (string.IsNullOrWhiteSpace(connectionString))
             {
                 connectionString = "127.0.0.1:6379";
@@ -124,9 +129,12 @@ namespace DotNet.Utilities.Base
         {
             get
             {
-                if (_instance == null)
+                lock (_InstanceLock)
                 {
-                    _instance = new CommonRedisClientManager(connectionString, RedisClientDriverType.StackExchange);
+                    if (_instance == null)
+                    {
+                        _instance = new CommonRedisClientManager(connectionString, RedisClientDriverType.StackExchange);
+                    }
                 }
                 return _instance;
             }
@@ -140,12 +148,15 @@ namespace DotNet.Utilities.Base
         /// </summary>
         public static ICommonRedisClient GetClient()
         {
-            // The check and the assignment are not locked, so concurrent first calls can each
-            // create a client before _Client is set.
-            if (_Client == null)
+            // The check and the assignment run under a lock, so concurrent first calls share one
+            // client.
+            lock (_InstanceLock)
             {
-                _Client = Instance.GetClient();
-                _Client.Db = db;
+                if (_Client == null)
+                {
+                    _Client = Instance.GetClient();
+                    _Client.Db = db;
+                }
             }
             return _Client;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using DotNet.Model;
@@ -218,10 +219,10 @@ namespace DotNet.Utilities.CommonRedis
 
         /// <summary>
         /// Per-thread pipeline flags keyed by managed thread id. A thread appears here only between
-        /// BeginPipeline and EndPipeline. The plain Dictionary has no lock of its own, so calls
-        /// from several threads on one instance can race on it.
+        /// BeginPipeline and EndPipeline. It is a ConcurrentDictionary, so several threads may
+        /// begin and end pipelines on one instance at once.
         /// </summary>
-        protected Dictionary<long, bool> _ThreadPiplineModeStatus = new Dictionary<long, bool>();
+        protected ConcurrentDictionary<long, bool> _ThreadPiplineModeStatus = new ConcurrentDictionary<long, bool>();
         /// <summary>
         /// This flag is never set to true in the code shown; the transaction methods below do
         /// nothing or throw.
@@ -402,7 +403,7 @@ namespace DotNet.Utilities.CommonRedis
                 // The driver's pipeline is created before the thread is marked as pipelined. If
                 // CreatPipelineMode throws, no flag is left behind to block later attempts.
                 CreatPipelineMode(_RedisPiplineLockObject.ThreadIdentify);
-                _ThreadPiplineModeStatus.Add(threadIdentify, true);
+                _ThreadPiplineModeStatus.TryAdd(threadIdentify, true);
             }
             else
             {
@@ -444,9 +445,8 @@ namespace DotNet.Utilities.CommonRedis
             bool result = false;
             if (pipThreadId == 0)
                 pipThreadId = Thread.CurrentThread.ManagedThreadId;
-            if (_ThreadPiplineModeStatus.ContainsKey(pipThreadId))
+            if (_ThreadPiplineModeStatus.TryGetValue(pipThreadId, out result))
             {
-                result = _ThreadPiplineModeStatus[pipThreadId];
                 threadIdentify = pipThreadId;
             }
 
@@ -467,7 +467,7 @@ namespace DotNet.Utilities.CommonRedis
                 DisposePipelineMode(_threadIdentify);
                 // The flag is removed only after the driver pipeline has been disposed. If
                 // DisposePipelineMode throws, the thread still counts as pipelined.
-                _ThreadPiplineModeStatus.Remove(_threadIdentify);
+                _ThreadPiplineModeStatus.TryRemove(_threadIdentify, out _);
             }
             else
             {

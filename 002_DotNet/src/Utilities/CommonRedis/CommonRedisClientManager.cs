@@ -215,13 +215,18 @@ namespace DotNet.Utilities.CommonRedis
         }
 
         /// <summary>
-        /// The completed flag is cleared first so that the reconnect below rebuilds the connection
-        /// even if an earlier reconnect succeeded.
+        /// When the failed connection is still the shared one, the completed flag is cleared under
+        /// the lock first, so that the reconnect below rebuilds it even if an earlier reconnect
+        /// succeeded; further events of an already replaced connection rebuild nothing.
         /// </summary>
         private void Muxer_ConnectionFailed(object sender, StackExchange.Redis.ConnectionFailedEventArgs e)
         {
             //自动重新连接Redis
-            _ReConnectCompleted = false;
+            bool lockTaken = false;
+            _InstanceLock.Enter(ref lockTaken);
+            if (sender == this._ClientInstance)
+                _ReConnectCompleted = false;
+            _InstanceLock.Exit();
 
             try
             {

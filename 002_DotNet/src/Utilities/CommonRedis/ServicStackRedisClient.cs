@@ -927,13 +927,12 @@ namespace DotNet.Utilities.CommonRedis
         }
 
         /// <summary>
-        /// Returns true whatever the driver reports, so the result does not tell whether the key
-        /// already existed.
+        /// Returns what the driver reports: false when the key already existed and nothing was
+        /// written.
         /// </summary>
         public override bool SetEntryIfNotExists(string key, string value, TimeSpan expireIn)
         {
-            _InternalRedisClient.SetEntryIfNotExists(key, value, expireIn);
-            return true;
+            return _InternalRedisClient.SetEntryIfNotExists(key, value, expireIn);
         }
 
         public override bool SetEntryInHash(string hashId, string key, string value)

@@ -1,6 +1,7 @@
 using System;
 using DotNet.Utilities.CommonRedis.Generic;
 using StackExchange.Redis;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -34,8 +35,8 @@ namespace DotNet.Utilities.CommonRedis
 
         private Lazy<ConnectionMultiplexer> lazyConnection = null;
 
-        private Dictionary<long, IBatch> _PipelineChanels = new Dictionary<long, IBatch>();
-        private Dictionary<long, List<Task>> _PipelineTasks = new Dictionary<long, List<Task>>();
+        private ConcurrentDictionary<long, IBatch> _PipelineChanels = new ConcurrentDictionary<long, IBatch>();
+        private ConcurrentDictionary<long, List<Task>> _PipelineTasks = new ConcurrentDictionary<long, List<Task>>();
 
         internal StackExchangeRedisClient(object clientManageInstance)
             : base(clientManageInstance, RedisClientDriverType.StackExchange)
@@ -63,7 +64,7 @@ namespace DotNet.Utilities.CommonRedis
                         // thread-safe mode ensures it runs once even under concurrent first use.
                         lazyConnection = new Lazy<ConnectionMultiplexer>(() =>
                         {
-                            return ConnectionMultiplexer.Connect(_ConfigOptions);
+                            return Connect(_ConfigOptions);
                         });
                     }
                 }
@@ -112,6 +113,18 @@ namespace DotNet.Utilities.CommonRedis
         }
 
         #region 事件监视  &  监视处理
+
+        /// <summary>
+        /// 按配置建立执行命令所用的连接，并监视它的错误消息、槽位迁移和内部异常事件。
+        /// </summary>
+        private ConnectionMultiplexer Connect(string configOptions)
+        {
+            ConnectionMultiplexer connection = ConnectionMultiplexer.Connect(configOptions);
+            connection.ErrorMessage += _InternalRedisClient_ErrorMessage;
+            connection.HashSlotMoved += _InternalRedisClient_HashSlotMoved;
+            connection.InternalError += _InternalRedisClient_InternalError;
+            return connection;
+        }
 
         /// <summary>
         /// Only messages containing "CLUSTERDOWN " trigger a reconnect. Every error message is
@@ -193,6 +206,10 @@ namespace DotNet.Utilities.CommonRedis
             // The configuration is read before taking the lock, so the new connection uses the
             // settings that were active when the reconnect was requested.
             string configOptions = _InternalRedisClient.Configuration;
+            // The connection in use when the reconnect was requested. Only a request about the
+            // connection still in use starts a new reconnect; one made before the last reconnect
+            // replaced it has already been served.
+            Lazy<ConnectionMultiplexer> failedConnection = lazyConnection;
             LogUtilities.WriteLine("{0} 触发Redis StackExchange重新连接redis事件。", source);
             bool lockTaken = false;
             // SpinLock busy-waits, so a concurrent caller burns CPU for the whole reconnect,
@@ -202,6 +219,8 @@ namespace DotNet.Utilities.CommonRedis
             {
                 try
                 {
+                    if (failedConnection == lazyConnection)
+                        _ReConnectCompleted = false;
                     //8支线程情况下，也只能一支线程进行等待或初始化工作
                     if (!_IsReConnecting)
                     {
@@ -228,6 +247,14 @@ namespace DotNet.Utilities.CommonRedis
                                 _InternalRedisClient.Dispose();
                                 _InternalRedisClient = ConnectionMultiplexer.Connect(configOptions);
                             }
+                            // Commands run on the lazy connection, so it is the one replaced: the
+                            // broken one is disposed and the next command connects anew.
+                            if (lazyConnection.IsValueCreated)
+                                lazyConnection.Value.Dispose();
+                            lazyConnection = new Lazy<ConnectionMultiplexer>(() =>
+                            {
+                                return Connect(_ConfigOptions);
+                            });
                             LogUtilities.WriteLine("重新连接已完成，db={0},连接={1}", db, configOptions);
                             if (OnReConnected != null)
                                 OnReConnected.Invoke(this, new EventArgs());
@@ -605,12 +632,8 @@ namespace DotNet.Utilities.CommonRedis
         /// <param name="values"></param>
         public override void PrependRangeToList(string listId, List<string> values)
         {
-            // Up to four parallel LPUSH calls, one value each. The final head order of the list
-            // depends on scheduling and not on the order of values.
-            Parallel.ForEach(values, new ParallelOptions() { MaxDegreeOfParallelism = 4 }, value =>
-                {
-                    _Database.ListLeftPush(listId, value);
-                });
+            // One LPUSH of the values in reverse, so the head of the list keeps the order of values.
+            _Database.ListLeftPush(listId, Enumerable.Reverse(values).Select(p => (RedisValue)p).ToArray());
         }
         #endregion
         #region List 阻止方式批量操作
@@ -1236,7 +1259,7 @@ namespace DotNet.Utilities.CommonRedis
         }
         public override List<string> GetSortedEntryValues(string key, int startingFrom, int endingAt)
         {
-            return new List<string>(_Database.SortedSetRangeByValue(key, startingFrom, endingAt).ToStringArray());
+            return new List<string>(_Database.Sort(key, startingFrom, endingAt, Order.Ascending, SortType.Alphabetic).ToStringArray());
         }
         public override long GetSortedSetCount(string setId)
         {
@@ -1918,14 +1941,14 @@ namespace DotNet.Utilities.CommonRedis
         /// </summary>
         public override void Save()
         {
-            _Server.Save(SaveType.BackgroundSave);
+            _Server.Save(SaveType.ForegroundSave);
         }
         /// <summary>
         /// 异步保存所有数据到磁盘
         /// </summary>
         public override void SaveAsync()
         {
-            _Server.Save(SaveType.ForegroundSave);
+            _Server.Save(SaveType.BackgroundSave);
         }
         /// <summary>
         /// 搜索符合给定模式的key。
@@ -2484,13 +2507,13 @@ namespace DotNet.Utilities.CommonRedis
             // comparing scores follows the order of those four characters. For "ab": 'a' (97) *
             // 256^3 = 1627389952, plus 'b' (98) * 256^2 = 6422528, gives 1633812480. Characters
             // after the fourth are ignored, so "abcdX" and "abcdY" get the same score.
-            int score = 0;
+            double score = 0;
             if (!(value.Length < 1))
-                score += ((int)value[0]) * ((int)Math.Pow(256.0, 3.0));
+                score += ((int)value[0]) * Math.Pow(256.0, 3.0);
             if (!(value.Length < 2))
-                score += ((int)value[1]) * ((int)Math.Pow(256.0, 2.0));
+                score += ((int)value[1]) * Math.Pow(256.0, 2.0);
             if (!(value.Length < 3))
-                score += ((int)value[2]) * ((int)Math.Pow(256.0, 1.0));
+                score += ((int)value[2]) * Math.Pow(256.0, 1.0);
             if (!(value.Length < 4))
                 score += (int)value[3];
             return score;
@@ -2545,7 +2568,7 @@ namespace DotNet.Utilities.CommonRedis
                     }
                     lazyConnection = new Lazy<ConnectionMultiplexer>(() =>
                     {
-                        return ConnectionMultiplexer.Connect(_ConfigOptions);
+                        return Connect(_ConfigOptions);
                     });
                 }
                 finally
@@ -2562,12 +2585,16 @@ namespace DotNet.Utilities.CommonRedis
         {
             if (disposing)
             {
-                // Disposes only _InternalRedisClient. The lazily created connection used for
-                // commands is not touched here.
+                // Disposes _InternalRedisClient and, once it has been created, the lazily created
+                // connection used for commands.
                 if (_InternalRedisClient != null)
                 {
                     _InternalRedisClient.Dispose();
                     _InternalRedisClient = null;
+                }
+                if (lazyConnection.IsValueCreated)
+                {
+                    lazyConnection.Value.Dispose();
                 }
             }
             //调用者不调用dispose时，系统资源进行垃圾回收前会调用Dispose(false)
@@ -2589,10 +2616,10 @@ namespace DotNet.Utilities.CommonRedis
                 throw new InvalidOperationException("上一个管道（批量）操作模式还没结束，不能开启新的管道（批量）操作模式。");
             if (_PipelineTasks.ContainsKey(threadIdentify))
             {
-                _PipelineTasks.Remove(threadIdentify);
+                _PipelineTasks.TryRemove(threadIdentify, out _);
             }
-            _PipelineChanels.Add(threadIdentify, batchPipelineClient);
-            _PipelineTasks.Add(threadIdentify, pipelineTask);
+            _PipelineChanels.TryAdd(threadIdentify, batchPipelineClient);
+            _PipelineTasks.TryAdd(threadIdentify, pipelineTask);
 
         }
 
@@ -2610,18 +2637,14 @@ namespace DotNet.Utilities.CommonRedis
             List<Task> pipelineTask = new List<Task>();
             if (_PipelineTasks.ContainsKey(threadIdentify))
                 pipelineTask = _PipelineTasks[threadIdentify];
-            // Results are returned in the order the commands were queued. A RedisValue without a
-            // value, or a null array, adds no entry, so the array can be shorter than the number
-            // of queued commands.
+            // Results are returned in the order the commands were queued, one entry per command. A
+            // RedisValue without a value, or a null array, gives a null entry.
             foreach (var tsk in pipelineTask)
             {
                 if (tsk is Task<RedisValue>)
                 {
                     var tre = tsk as Task<RedisValue>;
-                    if (tre.Result.HasValue)
-                    {
-                        retVal.Add(tre.Result.ToString());
-                    }
+                    retVal.Add((string)tre.Result);
                 }
                 else if (tsk is Task<string>)
                 {
@@ -2646,11 +2669,7 @@ namespace DotNet.Utilities.CommonRedis
                 else if (tsk is Task<RedisValue[]>)
                 {
                     var tre = tsk as Task<RedisValue[]>;
-                    if (tre.Result != null)
-                    {
-                        string[] lst = tre.Result.ToStringArray();
-                        retVal.Add(lst);
-                    }
+                    retVal.Add(tre.Result == null ? null : tre.Result.ToStringArray());
                 }
                 else
                 {
@@ -2669,9 +2688,9 @@ namespace DotNet.Utilities.CommonRedis
             // This method removes both entries whether or not the batch was executed, so queued
             // commands that were never executed are dropped.
             if (_PipelineChanels.ContainsKey(threadIdentify))
-                _PipelineChanels.Remove(threadIdentify);
+                _PipelineChanels.TryRemove(threadIdentify, out _);
             if (_PipelineTasks.ContainsKey(threadIdentify))
-                _PipelineTasks.Remove(threadIdentify);
+                _PipelineTasks.TryRemove(threadIdentify, out _);
         }
 
 
@@ -2731,19 +2750,22 @@ namespace DotNet.Utilities.CommonRedis
         /// <returns></returns>
         public override double? GeoDistance(string key1, string member1, string key2, string member2, bool userMeters = true)
         {
-            // The two key names are concatenated into one key, so key1="a" and key2="b" query the
-            // key "ab".
-            RedisKey key = default(RedisKey);
-            key = key.Append((RedisKey)key1);
-            key = key.Append((RedisKey)key2);
-            if (userMeters)
+            if (key1 == key2)
             {
-                return _Database.GeoDistance(key, member1, member2);
+                return GeoDistance(key1, member1, member2, userMeters);
             }
-            else
+            // GEODIST reads one key only, so the two positions are read from their own keys and
+            // measured with the haversine formula and earth radius that Redis itself uses.
+            GeoPositionEntity from = GeoPosition(key1, member1);
+            GeoPositionEntity to = GeoPosition(key2, member2);
+            if (from == null || to == null)
             {
-                return _Database.GeoDistance(key, member1, member2, GeoUnit.Kilometers);
+                return null;
             }
+            double lat1 = from.Latitude * Math.PI / 180, lat2 = to.Latitude * Math.PI / 180;
+            double u = Math.Sin((lat2 - lat1) / 2), v = Math.Sin((to.Longitude - from.Longitude) * Math.PI / 360);
+            double meters = 2 * 6372797.560856 * Math.Asin(Math.Sqrt(u * u + Math.Cos(lat1) * Math.Cos(lat2) * v * v));
+            return userMeters ? meters : meters / 1000;
         }
 
         /// <summary>

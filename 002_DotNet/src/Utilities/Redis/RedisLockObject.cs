@@ -225,13 +225,13 @@ namespace DotNet.Utilities.Redis
             _IsCommit = true;
             try
             {
-                // An empty pop value means nothing was taken, so there is nothing to delete and
-                // _Committed stays false.
+                // An empty pop value means nothing was taken, so there is nothing to delete and it
+                // counts as committed, as Rollback does.
                 if (!string.IsNullOrEmpty(this._PopValue))
                 {
                     _RedisClient.HashDelete(_PopTranHashKey, _PopValue);
-                    _Committed = true;
                 }
+                _Committed = true;
             }
             catch (Exception ex)
             {
@@ -275,6 +275,8 @@ namespace DotNet.Utilities.Redis
             _IsRollback = true;
             if (score.Equals(double.MinValue))
                 score = this._PopScore;
+            // Kept so that a retry from Dispose puts the item back at the score asked for here.
+            this._PopScore = score;
             try
             {
                 //务必再Pop的时间后少许延迟后回滚，防止超过缓存的过期时间严重延迟时执行回滚操作时，

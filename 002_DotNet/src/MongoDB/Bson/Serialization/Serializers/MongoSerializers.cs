@@ -131,7 +131,8 @@ namespace MongoDB.Bson.Serialization.Serializers
     {
         /// <summary>
         /// Every failure, including unsupported types, is logged and swallowed, so this never
-        /// throws and returns 0 or whatever was read before the error.
+        /// throws and returns 0 or whatever was read before the error. An unsupported value is
+        /// skipped first, so the reader stays in step with the next field.
         /// </summary>
         public override long Deserialize(BsonDeserializationContext context, BsonDeserializationArgs args)
         {
@@ -158,6 +159,7 @@ namespace MongoDB.Bson.Serialization.Serializers
                         context.Reader.ReadNull();
                         break;
                     default:
+                        context.Reader.SkipValue();
                         throw new NotSupportedException(string.Format("未实现类型“{0}”转换为long", bsonType));
                 }
             }
