@@ -277,7 +277,7 @@ namespace DotNet.Utilities
                 // When the list is empty, no group exists, results has length 0, and the method
                 // returns null.
                 if(results.Length > 0)
-                    result = results[0];
+                    result = MergeBulkWriteResults<T>(results);
             }
             else
             {
@@ -293,6 +293,21 @@ namespace DotNet.Utilities
             }
 
             return result;
+        }
+        /// <summary>
+        /// 合并各分库分表批量操作的返回信息，各项计数为所有分组之和。
+        /// </summary>
+        /// <param name="results">各分组批量操作的返回信息。</param>
+        /// <returns>合并后的批量操作返回信息。</returns>
+        private static BulkWriteResult MergeBulkWriteResults<T>(BulkWriteResult[] results)
+        {
+            BulkWriteResult<T>[] typedResults = results.Cast<BulkWriteResult<T>>().ToArray();
+            return new BulkWriteResult<T>.Acknowledged(typedResults.Sum(r => r.RequestCount)
+                , typedResults.Sum(r => r.MatchedCount), typedResults.Sum(r => r.DeletedCount)
+                , typedResults.Sum(r => r.InsertedCount)
+                , typedResults.All(r => r.IsModifiedCountAvailable) ? typedResults.Sum(r => r.ModifiedCount) : (long?)null
+                , typedResults.SelectMany(r => r.ProcessedRequests).ToList()
+                , typedResults.SelectMany(r => r.Upserts).ToList());
         }
         /// <summary>
         /// 查询某MongoDB集合的数据行数。
@@ -428,7 +443,7 @@ namespace DotNet.Utilities
                 });
                 
                 if (results.Length > 0)
-                    result = results[0];
+                    result = MergeBulkWriteResults<T>(results);
             }
             else
             {
@@ -898,6 +913,7 @@ namespace DotNet.Utilities
                 {
                     LogUtilities.WriteLine("DbName={0},TableName={1},异常", _Database.Name, tableName);
                     LogUtilities.WriteException(ex);
+                    throw;
                 }
             }
             return lstAllEntities;
@@ -1015,6 +1031,7 @@ namespace DotNet.Utilities
                 {
                     LogUtilities.WriteLine("DbName={0},TableName={1},异常", _DbName, tableName);
                     LogUtilities.WriteException(ex);
+                    throw;
                 }
             }
             return lstAllEntities;
@@ -1129,6 +1146,7 @@ namespace DotNet.Utilities
                 {
                     LogUtilities.WriteLine("DbName={0},TableName={1},异常", _DbName, tableName);
                     LogUtilities.WriteException(ex);
+                    throw;
                 }
             }
             return lstAllEntities;

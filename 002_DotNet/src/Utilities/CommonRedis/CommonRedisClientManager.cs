@@ -81,7 +81,7 @@ namespace DotNet.Utilities.CommonRedis
                         //如果重新连接的过程中且有其他线程正在调用获取客户端，则卡住直到连接重新完成。
                         //重新连接的过程中，调用invalidateConnection()检查标识会是可用的，然后引发异常，
                         //为避免此异常，此处先行检查连接状态。
-                        if (this._ClientInstance != null)
+                        if (GetClientInstance() != null)
                         {
                             StackExchange.Redis.ConnectionMultiplexer _ClientManage = (StackExchange.Redis.ConnectionMultiplexer)this._ClientInstance;
                         }
@@ -97,7 +97,7 @@ namespace DotNet.Utilities.CommonRedis
                             ReConnectToStackExchange("!muxer.IsConnected");
                         }
 
-                        result = new StackExchangeRedisClient(this._ClientInstance);
+                        result = new StackExchangeRedisClient(GetClientInstance());
                     }
                     catch (Exception ex)
                     {
@@ -109,7 +109,7 @@ namespace DotNet.Utilities.CommonRedis
                             DotNet.Utilities.LogUtilities.WriteLine("连接Redis服务器 {0} 发生异常，自动重新连接。异常={1}", MaskConnectConfig(_ConnectConfig), ex);
                             _ReConnectCompleted = false;
                             ReConnectToStackExchange("Exception, 自动重新连接");
-                            result = new StackExchangeRedisClient(this._ClientInstance);
+                            result = new StackExchangeRedisClient(GetClientInstance());
                         }
                         else
                         {
@@ -140,7 +140,7 @@ namespace DotNet.Utilities.CommonRedis
                 //异常出现后，实例重新生成了，这里把生成的实例代入client的实例中
                 if (sender is StackExchangeRedisClient)
                 {
-                    ((StackExchangeRedisClient)sender)._InternalRedisClient = this._ClientInstance as StackExchange.Redis.ConnectionMultiplexer;
+                    ((StackExchangeRedisClient)sender)._InternalRedisClient = GetClientInstance() as StackExchange.Redis.ConnectionMultiplexer;
                 }
             }
             catch (Exception ex)
@@ -243,6 +243,23 @@ namespace DotNet.Utilities.CommonRedis
             LogUtilities.WriteLine("触发Muxer_ConfigurationChanged事件。");
         }
         #endregion
+
+        /// <summary>
+        /// 在锁内读取共享的客户端驱动实例，重新连接的过程中则等到实例替换完成。
+        /// </summary>
+        private object GetClientInstance()
+        {
+            bool lockTaken = false;
+            _InstanceLock.Enter(ref lockTaken);
+            try
+            {
+                return this._ClientInstance;
+            }
+            finally
+            {
+                _InstanceLock.Exit();
+            }
+        }
 
         /// <summary>
         /// Rebuilds the StackExchange multiplexer while holding a spin lock. _IsReConnecting

@@ -31,6 +31,11 @@ namespace DotNet.Utilities.CommonRedis
 
         private bool _IsReConnecting = false;
 
+        /// <summary>
+        /// 命令连接是否发生过错误消息或内部异常。
+        /// </summary>
+        private bool _HadExceptions = false;
+
         internal ConnectionMultiplexer _InternalRedisClient = null;
 
         private Lazy<ConnectionMultiplexer> lazyConnection = null;
@@ -132,6 +137,7 @@ namespace DotNet.Utilities.CommonRedis
         /// </summary>
         private void _InternalRedisClient_ErrorMessage(object sender, RedisErrorEventArgs e)
         {
+            _HadExceptions = true;
             if (e.Message.Contains("CLUSTERDOWN "))
             {
                 try
@@ -176,6 +182,7 @@ namespace DotNet.Utilities.CommonRedis
         /// </summary>
         private void _InternalRedisClient_InternalError(object sender, InternalErrorEventArgs e)
         {
+            _HadExceptions = true;
             if (e.Exception is RedisServerException)
             {
                 try
@@ -340,7 +347,7 @@ namespace DotNet.Utilities.CommonRedis
         }
         public override bool HadExceptions
         {
-            get { return lazyConnection.Value.IncludeDetailInExceptions; }
+            get { return _HadExceptions; }
         }
         /// <summary>
         /// 获取连接的实例。
