@@ -16,7 +16,7 @@ namespace DotNet.Utilities
             // CalculateAngleOfPointByCenterPoint.
             double qy = height / 2.0 - pt.Y;
             double qx = pt.X - width / 2.0;
-            double qp = (double)Math.Sqrt(Math.Pow(pt.Y - height / 2.0, 2) + Math.Pow(pt.X - width / 2.0, 2));
+            double qp = Math.Sqrt(Math.Pow(pt.Y - height / 2.0, 2) + Math.Pow(pt.X - width / 2.0, 2));
             // Guards the divisions below, which would give NaN for a zero distance.
             if (qp == 0)
             {

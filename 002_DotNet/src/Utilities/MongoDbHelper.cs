@@ -1013,9 +1013,7 @@ namespace DotNet.Utilities
 
                 try
                 {
-                    // The cast to object forces a reference null check, so the operators defined
-                    // on FilterDefinition are not used.
-                    if ((object)filter == null)
+                    if (filter == null)
                     {
                         // The empty filter reads the whole collection, subject to skip and limit.
                         lstAllEntities = _IDatabase.GetCollection<T>(tableName).Find(Builders<T>.Filter.Empty)

@@ -224,7 +224,7 @@ namespace DotNet.Utilities.CommonRedis
         /// </summary>
         protected ConcurrentDictionary<long, bool> _ThreadPiplineModeStatus = new ConcurrentDictionary<long, bool>();
         /// <summary>
-        /// This flag is never set to true in the code shown; the transaction methods below do
+        /// This flag is never set to true; the transaction methods below do
         /// nothing or throw.
         /// </summary>
         protected bool _IsInTransaction = false;

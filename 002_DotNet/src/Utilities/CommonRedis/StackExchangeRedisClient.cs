@@ -2018,14 +2018,14 @@ namespace DotNet.Utilities.CommonRedis
             // Keys without a matching value get "". Extra values are ignored, and a duplicate key
             // makes Add throw.
             Dictionary<RedisKey, RedisValue> map = new Dictionary<RedisKey, RedisValue>();
-            string[] keyArray = keys.ToArray<string>(); ;
-            string[] values1 = values.ToArray<string>();
+            string[] keyArray = keys.ToArray();
+            string[] valueArray = values.ToArray();
             for (int i = 0; i < keyArray.Length; i++)
             {
-                var key = (RedisKey)keyArray[i];
-                RedisValue value = (RedisValue)string.Empty;
-                if (i < values1.Length)
-                    value = (RedisValue)values1[i];
+                RedisKey key = keyArray[i];
+                RedisValue value = string.Empty;
+                if (i < valueArray.Length)
+                    value = valueArray[i];
                 map.Add(key, value);
             }
 
@@ -2362,15 +2362,15 @@ namespace DotNet.Utilities.CommonRedis
         public override IDictionary<string, T> GetAll<T>(IEnumerable<string> keys)
         {
             IDictionary<string, T> map = new Dictionary<string, T>();
-            string[] abcArray = keys.ToArray();
+            string[] keyArray = keys.ToArray();
             // Every value is parsed from JSON, including missing keys, which arrive as null
             // values.
             var valueArray = _Database.StringGet(keys.ConvertAllX<string, RedisKey>(p => p).ToArray()).ConvertAllX(p => JsonUtilities.FastFromJson<T>(p)).ToArray();
-            for (var i = 0; i < abcArray.Length; i++)
+            for (var i = 0; i < keyArray.Length; i++)
             {
-                var key = abcArray[i];
+                var key = keyArray[i];
                 T val = default(T);
-                if (i < abcArray.Length)
+                if (i < keyArray.Length)
                     val = valueArray[i];
                 map.Add(key, val);
             }
@@ -2650,33 +2650,33 @@ namespace DotNet.Utilities.CommonRedis
             {
                 if (tsk is Task<RedisValue>)
                 {
-                    var tre = tsk as Task<RedisValue>;
-                    retVal.Add((string)tre.Result);
+                    var task = tsk as Task<RedisValue>;
+                    retVal.Add((string)task.Result);
                 }
                 else if (tsk is Task<string>)
                 {
-                    var tre = tsk as Task<string>;
-                    retVal.Add(tre.Result);
+                    var task = tsk as Task<string>;
+                    retVal.Add(task.Result);
                 }
                 else if (tsk is Task<bool>)
                 {
-                    var tre = tsk as Task<bool>;
-                    retVal.Add(tre.Result);
+                    var task = tsk as Task<bool>;
+                    retVal.Add(task.Result);
                 }
                 else if (tsk is Task<int>)
                 {
-                    var tre = tsk as Task<int>;
-                    retVal.Add(tre.Result);
+                    var task = tsk as Task<int>;
+                    retVal.Add(task.Result);
                 }
                 else if (tsk is Task<long>)
                 {
-                    var tre = tsk as Task<long>;
-                    retVal.Add(tre.Result);
+                    var task = tsk as Task<long>;
+                    retVal.Add(task.Result);
                 }
                 else if (tsk is Task<RedisValue[]>)
                 {
-                    var tre = tsk as Task<RedisValue[]>;
-                    retVal.Add(tre.Result == null ? null : tre.Result.ToStringArray());
+                    var task = tsk as Task<RedisValue[]>;
+                    retVal.Add(task.Result == null ? null : task.Result.ToStringArray());
                 }
                 else
                 {

@@ -248,7 +248,7 @@ namespace DotNet.Utilities.Redis
             // ticks higher, so the item sorts by that time in the queue.
             if (ticks.HasValue)
             {
-                Rollback((double)ticks.Value.Ticks);
+                Rollback(ticks.Value.Ticks);
             }
             else
             {
