@@ -1,7 +1,6 @@
 using StackExchange.Redis;
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace DotNet.Utilities.Redis
 {
@@ -287,8 +286,8 @@ namespace DotNet.Utilities.Redis
                     // hash run in one MULTI/EXEC, so the item is never in both or neither.
                     var transaction = _RedisClient.CreateTransaction();
                     //注意Score
-                    Task<bool> t1 = transaction.SortedSetAddAsync(this._QueueKey, this._PopValue, score);
-                    Task<bool> t2 = transaction.HashDeleteAsync(this._PopTranHashKey, this._PopValue);
+                    transaction.SortedSetAddAsync(this._QueueKey, this._PopValue, score);
+                    transaction.HashDeleteAsync(this._PopTranHashKey, this._PopValue);
                     //异常后，不再继续执行
                     transaction.Execute(CommandFlags.None);                    
                 }

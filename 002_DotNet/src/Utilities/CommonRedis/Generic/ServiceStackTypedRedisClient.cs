@@ -30,8 +30,6 @@ namespace DotNet.Utilities.CommonRedis.Generic
         internal ServiceStackTypedRedisClient(CommonRedisClient clientInstance)
             : base(clientInstance, RedisClientDriverType.ServiceStack)
         {
-            this._RedisClient = null;
-            this._RedisTypedClient = null;
             this.serializer = new JsonSerializer<T>();
             this._RedisClient = ((ServicStackRedisClient)clientInstance);
             // The typed client is derived from the same underlying client, so both share the
