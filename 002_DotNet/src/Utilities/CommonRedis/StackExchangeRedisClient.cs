@@ -1657,14 +1657,14 @@ namespace DotNet.Utilities.CommonRedis
                 // the highest score.
                 var transaction = _Database.CreateTransaction();
                 var range = transaction.SortedSetRangeByRankAsync(setId, -1, -1, Order.Ascending);
-                var remove = transaction.SortedSetRemoveRangeByRankAsync(setId, -1, -1);
+                transaction.SortedSetRemoveRangeByRankAsync(setId, -1, -1);
                 transaction.Execute();
 
                 // Results are available only after Execute. An empty or missing set yields an
                 // empty array, and the method then returns "".
                 if (range.Result != null && range.Result.Length > 0)
                 {
-                    retVal = (string)range.Result[0];
+                    retVal = range.Result[0];
                 }
             }
             return retVal;
@@ -1682,12 +1682,12 @@ namespace DotNet.Utilities.CommonRedis
                 // Same pattern as the highest-score pop, using rank 0, the lowest score.
                 var transaction = _Database.CreateTransaction();
                 var range = transaction.SortedSetRangeByRankAsync(setId, 0, 0, Order.Ascending);
-                var remove = transaction.SortedSetRemoveRangeByRankAsync(setId, 0, 0);
+                transaction.SortedSetRemoveRangeByRankAsync(setId, 0, 0);
                 transaction.Execute();
 
                 if (range.Result != null && range.Result.Length > 0)
                 {
-                    retVal = (string)range.Result[0];
+                    retVal = range.Result[0];
                 }
             }
             return retVal;
@@ -1744,7 +1744,7 @@ namespace DotNet.Utilities.CommonRedis
             // an empty setId, gives null and leaves itemValue as "".
             if (!string.IsNullOrEmpty(itemValue))
             {
-                retVal = new RedisPopTransactionLockObject(_Database, setId, popTranHashKey, (string)itemValue, score);
+                retVal = new RedisPopTransactionLockObject(_Database, setId, popTranHashKey, itemValue, score);
             }
             return retVal;
         }
@@ -1787,7 +1787,7 @@ namespace DotNet.Utilities.CommonRedis
             }
             if (!string.IsNullOrEmpty(itemValue))
             {
-                retVal = new RedisPopTransactionLockObject(_Database, setId, popTranHashKey, (string)itemValue, score);
+                retVal = new RedisPopTransactionLockObject(_Database, setId, popTranHashKey, itemValue, score);
             }
             return retVal;
         }
@@ -1964,7 +1964,7 @@ namespace DotNet.Utilities.CommonRedis
         /// <returns></returns>
         public override List<string> SearchKeys(string pattern)
         {
-            return new List<string>(_Server.Keys((int)Db, pattern).ToArray().ConvertAllX<RedisKey, string>(p => (string)p));
+            return new List<string>(_Server.Keys((int)Db, pattern).ToArray().ConvertAllX<RedisKey, string>(p => p));
         }
         /// <summary>
         /// 搜索符合给定模式的key（100条数据为一页）。
@@ -1979,7 +1979,7 @@ namespace DotNet.Utilities.CommonRedis
         {
             // The page size is a scan batch hint to the server. pageOffset skips that many keys
             // from the start of the cursor.
-            return new List<string>(_Server.Keys((int)Db, pattern, pageSize, 0, pageOffset).ConvertAllX<RedisKey, string>(p => (string)p));
+            return new List<string>(_Server.Keys((int)Db, pattern, pageSize, 0, pageOffset).ConvertAllX<RedisKey, string>(p => p));
         }
         /// <summary>
         /// 搜索符合给定模式的key，逐个交给keyFillProc处理，keyFillProc返回false时停止。
@@ -1993,7 +1993,7 @@ namespace DotNet.Utilities.CommonRedis
             var enumerable = _Server.Keys((int)Db, pattern, 10000, CommandFlags.PreferSlave);
             foreach (RedisKey item in enumerable)
             {
-                string key = (string)item;
+                string key = item;
                 if (!keyFillProc(key))
                 {
                     break;
@@ -2006,7 +2006,7 @@ namespace DotNet.Utilities.CommonRedis
         /// <param name="map"></param>
         public override void SetAll(Dictionary<string, string> map)
         {
-            _Database.StringSet(map.ToArray().ConvertAllX<KeyValuePair<string, string>, KeyValuePair<RedisKey, RedisValue>>(p => new KeyValuePair<RedisKey, RedisValue>((RedisKey)p.Key, (RedisValue)p.Value)).ToArray());
+            _Database.StringSet(map.ToArray().ConvertAllX<KeyValuePair<string, string>, KeyValuePair<RedisKey, RedisValue>>(p => new KeyValuePair<RedisKey, RedisValue>(p.Key, p.Value)).ToArray());
         }
         /// <summary>
         /// 批量创建或更新keys及其对应的values。
